@@ -1,0 +1,68 @@
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Content;
+using Microsoft.Xna.Framework.Graphics;
+using Microsoft.Xna.Framework.Input;
+
+namespace ZeroGame
+{
+    public sealed class ConsoleState : GameState
+    {
+        private SpriteBatch spriteBatch;
+        private SpriteFont font;
+        private Texture2D background, m16, barret, shotgun;
+        private Rectangle spriteArea;
+        private TextBlock textBlock;
+        private static string lineStart = "> ";
+        private static string text = lineStart;
+
+        public ConsoleState(Game game)
+            : base(game)
+        {
+            GameConsole.LogEvent += Console_LogEvent;
+            // False on both flags lets the game beneath keep updating and drawing while the
+            // console is open.
+            consumesUpdate = false;
+            consumesDraw = false;
+        }
+
+        public override void LoadContent()
+        {
+            spriteBatch = new SpriteBatch(Game.GraphicsDevice);
+            font = ContentManager.Font("Courier");
+            textBlock = new TextBlock(spriteBatch, font);
+            textBlock.Position = new Vector2(10, GraphicsDevice.Viewport.Height / 3);
+            // The panel covers the top third of the viewport, e.g. 240 pixels of a 720-pixel-high
+            // screen.
+            spriteArea = new Rectangle(GraphicsDevice.Viewport.X, GraphicsDevice.Viewport.Y, GraphicsDevice.Viewport.Width, GraphicsDevice.Viewport.Height / 3);
+            // A single pixel stretched over spriteArea; alpha 75 of 255 keeps it translucent.
+            background = new Texture2D(GraphicsDevice, 1, 1, false, SurfaceFormat.Color);
+            background.SetData(new Color[] { new Color(1, 1, 1, 75) });
+            base.LoadContent();
+        }
+
+        public override void Update(GameTime gameTime)
+        {
+            base.Update(gameTime);
+        }
+
+        public override void Draw(GameTime gameTime)
+        {
+            spriteBatch.Begin();
+            // The background is drawn before the text so the text lands on top.
+            spriteBatch.Draw(background, spriteArea, Color.White);
+            textBlock.Render();
+            spriteBatch.End();
+            base.Draw(gameTime);
+        }
+
+        public void Console_LogEvent(object sender, TextEventArgs e)
+        {
+            // Truncates at the last newline in the text block's text. With no newline the offset
+            // falls to 0, so everything is removed before the new message is appended.
+            int offset = textBlock.Text.LastIndexOf('\n');
+            if (offset < 0) offset = 0;
+            text = text.Remove(offset);
+            text = text  + e.Text + '\n';
+        }
+    }
+}
