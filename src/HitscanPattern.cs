@@ -21,8 +21,8 @@ namespace ZeroGame
         {
             Ray bullet = new Ray(position, direction);
             float sPlane1, sPlane2;
-            IStandable toDamage = ZeroGame.CollisionManager.RayCollideStandable(bullet, out sPlane1);
-            Human pDamage = ZeroGame.CollisionManager.RayCollidePlayer(bullet, out sPlane2);
+            IStandable toDamage = CollisionManager.RayCollideStandable(bullet, out sPlane1);
+            Human pDamage = CollisionManager.RayCollidePlayer(bullet, out sPlane2);
 
             if(sPlane2 < sPlane1)
                 return pDamage;

@@ -12,7 +12,7 @@ namespace ZeroGame
 {
     public class HumanHitSystem : ParticleSystem
     {
-        public HumanHitSystem(Game game, ContentManager content)
+        public HumanHitSystem(Game game, Microsoft.Xna.Framework.Content.ContentManager content)
             : base(game, content)
         {
 

@@ -133,7 +133,7 @@ namespace ZeroGame
                         produceName.Write(name);
                         // The hail message passes this client's name to the endpoint that answered
                         // discovery.
-                        client.Connect(im.SenderEndpoint, produceName);
+                        client.Connect(im.SenderEndPoint, produceName);
 
                         connected = true;
                         // The id checks below compare incoming ids with this same identifier to

@@ -133,7 +133,7 @@ namespace ZeroGame
         /// </summary>
         public static void SpawnPlayer(Human player)
         {
-            SpawnPoint spawn = ZeroGame.SpawnManager.GetSpawn();
+            SpawnPoint spawn = SpawnManager.GetSpawn();
             player.Position = spawn.Location;
 
             Matrix ori = player.Orientation;

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 
 using Microsoft.Xna.Framework;
-using ZeroGame.ClientInfo;
 
 namespace ZeroGame {
     /// <summary>
