@@ -64,7 +64,7 @@ namespace ZeroGame
         private string soundDir = "Sounds";
         private string texDir = "Textures";
 
-        private string currentLevel = null;
+        private volatile string currentLevel = null;
 
 
         /// <summary>

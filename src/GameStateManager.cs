@@ -11,7 +11,7 @@ namespace ZeroGame
     {
         private static GameStateManager singleton = null;
         private List<GameState> gameStates;
-        private static LoadingState currentLS;
+        private static volatile LoadingState currentLS;
         
         public GameStateManager(Game game)
             : base(game)

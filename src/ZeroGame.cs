@@ -55,5 +55,11 @@ namespace ZeroGame
             GameStateManager.AddGameState(new QuitState(this));
             GameStateManager.AddGameState(new MainMenuState(this));
         }
+
+        protected override void Draw(GameTime gameTime)
+        {
+            GraphicsDevice.Clear(Color.Black);
+            base.Draw(gameTime);
+        }
     }
 }
