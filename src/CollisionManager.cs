@@ -142,6 +142,17 @@ namespace ZeroGame
                                 }
                             }
                         }
+
+                // Raised once for a player that touches another player.
+                foreach (Human other in allPlayers)
+                {
+                    if (other != p && p.CollidesWith(other))
+                    {
+                        if (PlayerCollisionEvent != null)
+                            PlayerCollisionEvent(singleton, new PlayerCollisionEventArgs(p, other));
+                        break;
+                    }
+                }
             }
             
             base.Update(gameTime);

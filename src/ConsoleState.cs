@@ -25,6 +25,22 @@ namespace ZeroGame
             consumesDraw = false;
         }
 
+        /// <summary>
+        /// Keys go to the console while it is open, so Esc closes it without also leaving the
+        /// state beneath.
+        /// </summary>
+        public override void Initialize()
+        {
+            InputManager.Active = false;
+            base.Initialize();
+        }
+
+        public override void Deinitialize()
+        {
+            InputManager.Active = true;
+            base.Deinitialize();
+        }
+
         public override void LoadContent()
         {
             spriteBatch = new SpriteBatch(Game.GraphicsDevice);
@@ -50,6 +66,7 @@ namespace ZeroGame
             spriteBatch.Begin();
             // The background is drawn before the text so the text lands on top.
             spriteBatch.Draw(background, spriteArea, Color.White);
+            textBlock.Text = text;
             textBlock.Render();
             spriteBatch.End();
             base.Draw(gameTime);
@@ -57,9 +74,9 @@ namespace ZeroGame
 
         public void Console_LogEvent(object sender, TextEventArgs e)
         {
-            // Truncates at the last newline in the text block's text. With no newline the offset
-            // falls to 0, so everything is removed before the new message is appended.
-            int offset = textBlock.Text.LastIndexOf('\n');
+            // Truncates at the last newline in the log. With no newline the offset falls to 0, so
+            // everything is removed before the new message is appended.
+            int offset = text.LastIndexOf('\n');
             if (offset < 0) offset = 0;
             text = text.Remove(offset);
             text = text  + e.Text + '\n';

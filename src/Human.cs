@@ -712,9 +712,8 @@ namespace ZeroGame
         {
             foreach (ModelMesh mesh1 in Model.Meshes)
             {
-                // Only this player's sphere is transformed into world space. The other player's
-                // mesh spheres are compared as stored, and the first overlapping pair returns true
-                // without moving either player.
+                // Both players' mesh spheres are compared in world space, and the first overlapping
+                // pair returns true without moving either player.
                 BoundingSphere boundingSphere = mesh1.BoundingSphere.Transform(World);
                 
 				if (!attached)
@@ -724,7 +723,7 @@ namespace ZeroGame
 
 				foreach (ModelMesh mesh2 in human.Model.Meshes)
                 {
-                    if (boundingSphere.Intersects(mesh2.BoundingSphere))
+                    if (boundingSphere.Intersects(mesh2.BoundingSphere.Transform(human.World)))
                     {
                         return (true);
                     }

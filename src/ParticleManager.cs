@@ -68,7 +68,8 @@ namespace ZeroGame
                 // Velocity is distance per frame, not per second, so travel speed depends on frame
                 // rate.
                 projectile.CurrentDistance += projectile.Velocity.Length();
-                // On arrival a Cube target is tinted red, and then the projectile is removed.
+                // On arrival a Cube target is tinted red, the target's hit particles are spawned, and
+                // then the projectile is removed.
                 if (projectile.CurrentDistance >= projectile.MaxDistance)
                 {
                     if (projectile.Target != null && projectile.Target.GetType().ToString() == "ZeroGame.Cube")
@@ -79,7 +80,15 @@ namespace ZeroGame
                     Vector3 temp = projectile.Velocity;
                     temp.Normalize();
 
-                    projectile.Position = temp * projectile.MaxDistance;
+                    projectile.Position += temp * (projectile.MaxDistance - projectile.CurrentDistance + projectile.Velocity.Length());
+
+                    // The target's hit particles burst where the shot struck.
+                    if (projectile.Target != null && projectile.Target.OnHitParticles != ParticleSystems.None)
+                    {
+                        ParticleSystem hitSystem = particleSystems[projectile.Target.OnHitParticles];
+                        for (int n = 0; n < hitSystem.Settings.OnHitParticles; n++)
+                            hitSystem.AddParticle(projectile.Position, Vector3.Zero);
+                    }
 
                     projectiles.Remove(projectile);
                     // Step back so the element that moved into slot i after the removal is not

@@ -25,7 +25,8 @@ namespace ZeroGame
 
         /// <summary>
         /// Runs once the graphics device exists. The managers add themselves to Components, and
-        /// base.Initialize then loads their content in the order they were created.
+        /// base.Initialize then loads their content in the order they were created. Players move
+        /// before collisions are tested, so a jump leaves the ground before the floor is checked.
         /// </summary>
         protected override void Initialize()
         {
@@ -37,9 +38,9 @@ namespace ZeroGame
             new ContentManager(this);
             new SpawnManager(this);
             new CameraManager(this);
-            new CollisionManager(this);
             new HUDManager(this);
             new PlayerManager(this);
+            new CollisionManager(this);
             new GameStateManager(this);
             new ParticleManager(this);
             new SoundManager(this);

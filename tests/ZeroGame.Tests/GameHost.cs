@@ -19,7 +19,7 @@ namespace ZeroGame.Tests
         private static Hook hook;
         private static Thread thread;
 
-        public static ZeroGame Game { get { Start(); return game; } }
+        public static ZeroGame TheGame { get { Start(); return game; } }
         public static bool Exited { get; private set; }
 
         /// <summary>Starts the game once, with no Client.txt, in the folder that holds Content.</summary>
@@ -47,6 +47,8 @@ namespace ZeroGame.Tests
         public static T Run<T>(Func<T> f)
         {
             Start();
+            if (Thread.CurrentThread == thread)
+                return f();
             T result = default(T);
             Exception error = null;
             ManualResetEventSlim done = new ManualResetEventSlim();
@@ -129,7 +131,7 @@ namespace ZeroGame.Tests
         /// <summary>Moves the pointer to a point given as fractions of the window's width and height.</summary>
         public static void PointAt(float x, float y)
         {
-            Rectangle window = Run(() => Game.Window.ClientBounds);
+            Rectangle window = Run(() => TheGame.Window.ClientBounds);
             Xdotool(string.Format("mousemove {0} {1}", window.X + (int)(x * window.Width), window.Y + (int)(y * window.Height)));
             Frames(3);
         }
