@@ -129,5 +129,25 @@ namespace ZeroGame.Tests
             Assert.True(WaitFor(() => Me.Attached, 300));
             Assert.Contains("Land", Run(() => PlayingCues()));
         }
+
+        [Fact]
+        public void B03b_WalkingOffABoxEdgeWrapsOntoItsSide()
+        {
+            Run(() =>
+            {
+                Me.Position = new Vector3(16, 1.6f, 8);
+                Me.Orientation = Matrix.CreateWorld(Vector3.Zero, -Vector3.UnitX, Vector3.Up);
+                Me.Velocity = new Vector3(0, -0.15f, 0);
+                Me.Attached = false;
+            });
+            Assert.True(WaitFor(() => Me.Attached && Me.Up.Y > 0.99f, 120));
+            LookAt(Run(() => Me.FirstPersonCamera.Position + new Vector3(1, -0.5f, 0)));
+            Xdotool("keydown w");
+            bool wrapped = WaitFor(() => Me.Up.X > 0.9f, 120);
+            Xdotool("keyup w");
+            Frames(2);
+            Assert.True(wrapped);
+            Assert.True(Run(() => Me.Attached && Math.Abs(Me.Position.X - 16.835f) < 0.05f));
+        }
     }
 }

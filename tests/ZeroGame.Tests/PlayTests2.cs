@@ -26,6 +26,8 @@ namespace ZeroGame.Tests
         {
             Key("1");
             Assert.IsType<Sniper>(Run(() => Me.CurrentGun));
+            Run(() => PlayerManager.SpawnPlayer(Me));
+            Assert.True(WaitFor(() => Me.Attached));
             Cube box = Run(() => NearestBox());
             LookAt(Run(() => box.Position));
 
