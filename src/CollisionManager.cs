@@ -223,9 +223,8 @@ namespace ZeroGame
 
         /// <summary>
         /// Marches along the ray cell by cell from its origin and returns the nearest standable
-        /// whose box it meets. dist is that hit distance plus how far the march has advanced. The
-        /// loop only ends on an accepted hit, and positions outside the grid are clamped onto the
-        /// edge cells.
+        /// whose box it meets. dist is that hit's distance from the ray's origin. The loop only
+        /// ends on an accepted hit, and positions outside the grid are clamped onto the edge cells.
         /// </summary>
         public static IStandable RayCollideStandable(Ray r, out float dist)
         {
@@ -305,9 +304,9 @@ namespace ZeroGame
                 }
             }
 
-            // closestHit is always set once the loop exits, so the float.MaxValue fallback does
-            // not come into play.
-            dist = (closestHit + Vector3.Distance(r.Position, position)) ?? float.MaxValue;
+            // closestHit is measured along the whole ray from its origin, and is always set once
+            // the loop exits, so the float.MaxValue fallback does not come into play.
+            dist = closestHit ?? float.MaxValue;
             return hitTarget;
         }
 

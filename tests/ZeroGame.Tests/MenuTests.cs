@@ -42,6 +42,9 @@ namespace ZeroGame.Tests
             Type("b o b Return");
             Assert.Equal("bob", Run(() => NetworkManager.ClientName));
             Click(0.69f, 0.4f);
+            Type("shift+b o b shift+1 shift+minus BackSpace 2 Return");
+            Assert.Equal("Bob!2", Run(() => NetworkManager.ClientName));
+            Click(0.69f, 0.4f);
             Key("Return");
             Assert.Equal("Player", Run(() => NetworkManager.ClientName));
 

@@ -182,7 +182,7 @@ namespace ZeroGame.Tests
         }
 
         [Fact]
-        public void B12_EscapeLeavesPlayAndConnectWorksAgain()
+        public void B20_EscapeLeavesPlayAndConnectWorksAgain()
         {
             Key("Escape");
             Assert.IsType<SetupState>(TopState);
