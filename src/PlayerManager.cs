@@ -49,9 +49,18 @@ namespace ZeroGame
             get { return singleton.players; }
         }
 
+        /// <summary>
+        /// Also stamps a local player that already exists, since the id can arrive after the local
+        /// player was set.
+        /// </summary>
         public static long LocalPlayerId
         {
-            set { singleton.localPlayerId = value; }
+            set
+            {
+                singleton.localPlayerId = value;
+                if (singleton.localPlayer != null)
+                    singleton.localPlayer.ID = value;
+            }
         }
         public static bool RenderLocalPlayer
         {
