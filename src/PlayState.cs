@@ -131,7 +131,9 @@ namespace ZeroGame
             PlayerManager.GameOver = false;
 
             // Connecting may set CurrentLevel from the server; a loopback address always uses the
-            // bundled level.
+            // bundled level. The last game's level is forgotten first, so the wait below is for
+            // this server's answer.
+            ContentManager.CurrentLevel = null;
             NetworkManager.Connect(ClientVariables.ConnectIP);
 
             if (ClientVariables.ConnectIP == "127.0.0.1")

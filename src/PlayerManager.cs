@@ -356,8 +356,8 @@ namespace ZeroGame
         }
 
         /// <summary>
-        /// For the local player, its event handlers are removed and the local reference cleared
-        /// before deinitializing.
+        /// For the local player, its event handlers are removed and the local reference and dead
+        /// flag cleared before deinitializing.
         /// </summary>
         public static void RemovePlayer(Human player)
         {
@@ -365,6 +365,8 @@ namespace ZeroGame
             {
                 DeinitializeLocalPlayer();
                 singleton.localPlayer = null;
+                // A local player that leaves while dead no longer waits for a respawn click.
+                singleton.localPlayerDead = false;
             }
 
             player.Deinitialize();

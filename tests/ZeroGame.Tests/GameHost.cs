@@ -59,7 +59,7 @@ namespace ZeroGame.Tests
                     catch (Exception e) { error = e; }
                     done.Set();
                 });
-            if (!done.Wait(60000))
+            if (!done.Wait(20000))
                 throw new TimeoutException("the game thread did not run the step");
             if (error != null)
                 throw new Exception("game thread step failed", error);
