@@ -375,12 +375,13 @@ namespace ZeroGame
 
         /// <summary>
         /// Keeps the localPlayer reference so the same object can be respawned; it only leaves the
-        /// list and loses its handlers.
+        /// player and collision lists, which AddPlayer joins again, and loses its handlers.
         /// </summary>
         public static void KillLocalPlayer()
         {
             singleton.localPlayerDead = true;
             DeinitializeLocalPlayer();
+            singleton.localPlayer.Deinitialize();
             singleton.players.Remove(singleton.localPlayer);
         }
 

@@ -74,6 +74,7 @@ namespace ZeroGame.Tests
             Click(0.72f, 0.6f);
             Assert.True(System.Threading.SpinWait.SpinUntil(() => Exited, 30000));
             Assert.Equal("q", File.ReadAllLines("Client.txt")[5]);
+            Rival.StopServers();
         }
     }
 }

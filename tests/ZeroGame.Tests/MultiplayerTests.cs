@@ -34,7 +34,7 @@ namespace ZeroGame.Tests
             Click(0.72f, 0.6f);
             Assert.True(WaitFor(() => Me != null && Me.ChoosingLoadout));
             Key("BackSpace");
-            Assert.True(WaitFor(() => NetworkManager.Connected && Me.ID != 0));
+            Assert.True(WaitFor(() => Me.ID != 0));
             Assert.Contains("Connected to server", Notes);
 
             rival = new Rival("Rival", "127.0.0.1");
@@ -106,12 +106,14 @@ namespace ZeroGame.Tests
             long me = Run(() => Me.ID);
             rival.Send(ZeroMessageTypes.Hit, m => { m.Write(me); m.Write(100); });
             Assert.True(WaitFor(() => PlayerManager.LocalPlayerDead));
+            Assert.DoesNotContain(Run(() => Me), Run(() => CollisionManager.AllPlayers));
             Assert.Contains("Rival killed Player", Notes);
             Assert.Equal(1, Run(() => Me.Deaths));
             Assert.Equal(1, Run(() => Remote("Rival").Kills));
 
             Press(1);
             Assert.False(Run(() => PlayerManager.LocalPlayerDead));
+            Assert.Single(Run(() => CollisionManager.AllPlayers.Where(h => h == Me).ToList()));
             Assert.True(rival.Got(ZeroMessageTypes.Respawned, me));
             Assert.True(WaitFor(() => Health == "100"));
         }

@@ -65,7 +65,15 @@ namespace ZeroGame.Tests
                     Received.Add(new KeyValuePair<long, ZeroMessageTypes>(im.ReadInt64(), (ZeroMessageTypes)im.ReadInt16()));
         }
 
-        /// <summary>Starts the stand-in server on an address, naming a level, and stops it when the tests end.</summary>
+        private static readonly List<Process> servers = new List<Process>();
+
+        public static void StopServers()
+        {
+            foreach (Process server in servers)
+                server.Kill();
+        }
+
+        /// <summary>Starts the stand-in server on an address, naming a level, until StopServers.</summary>
         public static void StartServer(string address, string level)
         {
             string baseDir = AppContext.BaseDirectory;
@@ -76,13 +84,16 @@ namespace ZeroGame.Tests
             {
                 string cmdline = Path.Combine("/proc", old.Id.ToString(), "cmdline");
                 if (File.Exists(cmdline) && File.ReadAllText(cmdline).Contains("ZeroServer.dll\0" + address))
+                {
                     old.Kill();
+                    old.WaitForExit();
+                }
             }
             ProcessStartInfo info = new ProcessStartInfo("dotnet", string.Format("\"{0}\" {1} {2}", dll, address, level));
             info.UseShellExecute = false;
             info.RedirectStandardOutput = true;
             Process server = Process.Start(info);
-            AppDomain.CurrentDomain.ProcessExit += (s, e) => server.Kill();
+            servers.Add(server);
             ManualResetEventSlim up = new ManualResetEventSlim();
             server.OutputDataReceived += (s, e) => up.Set();
             server.BeginOutputReadLine();
