@@ -15,6 +15,16 @@ namespace ZeroGame.Tests
                 .OrderBy(c => Vector3.Distance(c.Position, Me.Position)).First();
         }
 
+        /// <summary>Adds another player to the level, built as NetworkManager builds one.</summary>
+        private static Human AddOtherPlayer(Vector3 position, Matrix orientation, long id)
+        {
+            Human other = new Human(TheGame, ContentManager.Model("soldier"), new Vector3(0, 0.05f, 0), new Vector3(0, 0, 1),
+                position, orientation, new Vector3(0.4f, 0.4f, 0.4f));
+            other.ID = id;
+            PlayerManager.AddPlayer(other);
+            return other;
+        }
+
         private static ParticleSystem Particles(ParticleSystems system)
         {
             return Field<System.Collections.Generic.Dictionary<ParticleSystems, ParticleSystem>>(
@@ -160,14 +170,7 @@ namespace ZeroGame.Tests
         [Fact]
         public void B11_TouchingPlayersArePushedApartAndShotPlayersBurst()
         {
-            Human other = Run(() =>
-            {
-                Human h = new Human(TheGame, ContentManager.Model("soldier"), new Vector3(0, 0.05f, 0), new Vector3(0, 0, 1),
-                    Me.Position + Me.Orientation.Right * 0.3f, Me.Orientation, new Vector3(0.4f, 0.4f, 0.4f));
-                h.ID = 99;
-                PlayerManager.AddPlayer(h);
-                return h;
-            });
+            Human other = Run(() => AddOtherPlayer(Me.Position + Me.Orientation.Right * 0.3f, Me.Orientation, 99));
             Vector3 start = Run(() => Me.Position);
             Assert.True(WaitFor(() => Vector3.Distance(Me.Position, start) > 0.05f, 30));
             Assert.True(Run(() => Vector3.Distance(Me.Position, other.Position) > Vector3.Distance(start, other.Position)));

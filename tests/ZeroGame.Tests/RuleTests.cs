@@ -103,10 +103,7 @@ namespace ZeroGame.Tests
         {
             Run(() =>
             {
-                Human target = new Human(TheGame, ContentManager.Model("soldier"), new Vector3(0, 0.05f, 0), new Vector3(0, 0, 1),
-                    new Vector3(18, 0.335f, 8), Matrix.Identity, new Vector3(0.4f, 0.4f, 0.4f));
-                target.ID = 98;
-                PlayerManager.AddPlayer(target);
+                Human target = AddOtherPlayer(new Vector3(18, 0.335f, 8), Matrix.Identity, 98);
                 HitscanPattern pattern = new HitscanPattern();
                 Assert.Null(pattern.Fire(new Vector3(12, 0.5f, 8), Vector3.UnitX));
                 Assert.Same(target, pattern.Fire(new Vector3(22, 0.5f, 8), -Vector3.UnitX));
