@@ -67,7 +67,7 @@ namespace ZeroGame.Tests
             rival.Send(ZeroMessageTypes.Projectile, m =>
             {
                 m.Write((short)ParticleSystems.Tracer);
-                Lidgren.Network.Xna.XnaExtensions.Write(m, new Vector3(5, 0.6f, 6));
+                Lidgren.Network.Xna.XnaExtensions.Write(m, new Vector3(5.025f, 0.635f, 5.275f));
                 Lidgren.Network.Xna.XnaExtensions.Write(m, new Vector3(0, 0, 1));
             });
             Assert.True(WaitFor(() => Field<System.Collections.IList>(Particles(ParticleSystems.Tracer), "particles").Count > 0, 60));
