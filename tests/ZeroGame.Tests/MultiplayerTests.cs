@@ -21,6 +21,11 @@ namespace ZeroGame.Tests
             get { return Run(() => Field<TextBlock>(Field<NotificationArea>(Play, "notificationArea"), "output").Text); }
         }
 
+        private static string Chat
+        {
+            get { return Run(() => Field<TextBlock>(Field<ChatClient>(Play, "chatClient"), "chatOutput").Text); }
+        }
+
         private static string Health
         {
             get { return Run(() => Field<TextBlock>(Field<HealthBar>(Play, "healthBar"), "output").Text); }
@@ -51,12 +56,11 @@ namespace ZeroGame.Tests
         {
             Key("t");
             Type("h i Return");
-            string chat = null;
-            Assert.True(WaitFor(() => (chat = Field<TextBlock>(Field<ChatClient>(Play, "chatClient"), "chatOutput").Text).Contains("Player: hi")));
+            Assert.True(WaitFor(() => Chat.Contains("Player: hi")));
             Assert.True(rival.Got(ZeroMessageTypes.Chat, Run(() => Me.ID)));
 
             rival.Send(ZeroMessageTypes.Chat, m => m.Write("yo"));
-            Assert.True(WaitFor(() => Field<TextBlock>(Field<ChatClient>(Play, "chatClient"), "chatOutput").Text.Contains("Rival: yo")));
+            Assert.True(WaitFor(() => Chat.Contains("Rival: yo")));
         }
 
         [Fact]
