@@ -58,6 +58,14 @@ namespace ZeroGame
 
         public override void Update(GameTime gameTime)
         {
+            // The line being typed follows the prompt on the last line of the log; Enter hands it
+            // to the console, whose answer takes its place.
+            int start = text.LastIndexOf('\n') + 1 + lineStart.Length;
+            string line = text.Substring(start);
+            LocalInput.ReadKeyboardInput(ref line);
+            text = text.Remove(start) + line;
+            if (LocalInput.KeyboardKeyJustPressed(Keys.Enter))
+                GameConsole.ParseCommand(line);
             base.Update(gameTime);
         }
 
@@ -74,12 +82,11 @@ namespace ZeroGame
 
         public void Console_LogEvent(object sender, TextEventArgs e)
         {
-            // Truncates at the last newline in the log. With no newline the offset falls to 0, so
-            // everything is removed before the new message is appended.
-            int offset = text.LastIndexOf('\n');
-            if (offset < 0) offset = 0;
+            // The prompt line after the last newline gives way to the message on a line of its own,
+            // and a new prompt follows it.
+            int offset = text.LastIndexOf('\n') + 1;
             text = text.Remove(offset);
-            text = text  + e.Text + '\n';
+            text = text  + e.Text + '\n' + lineStart;
         }
     }
 }

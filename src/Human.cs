@@ -483,17 +483,20 @@ namespace ZeroGame
         {
             if (e.Collider == this)
             {
+                // Players on the very same spot have no direction between them, so one is picked.
+                Vector3 difference = Position - e.Collidee.Position;
+                if (difference == Vector3.Zero)
+                    difference = Vector3.UnitX;
+
                 // An attached player is pushed directly away from the other by one walking step
                 // each time the event fires.
                 if (attached)
                 {
-                    Vector3 difference = Position - e.Collidee.Position;
-
                     Position += PlayerVariables.GetSpeed() * Vector3.Normalize(difference);
 				}
                 else
                 {
-					Vector3 n = Vector3.Normalize(e.Collider.Position - e.Collidee.Position);
+					Vector3 n = Vector3.Normalize(difference);
                     
                     // In the air, speed is kept and the direction is mirrored about n, the unit
                     // vector from the other player to this one, using 2(v̂·n)n − v̂.

@@ -217,6 +217,7 @@ namespace ZeroGame
 
             PlayerManager.RemovePlayer(human);
 
+            Game.Components.Remove(physStats);
             physStats.Dispose();
 
             CollisionManager.Reset();

@@ -153,12 +153,10 @@ namespace ZeroGame.Tests
         {
             Key("grave");
             ConsoleState console = Assert.IsType<ConsoleState>(TopState);
-            Run(() => GameConsole.ParseCommand("run level"));
-            Run(() => GameConsole.ParseCommand("jump"));
+            Type("r u n space l e v e l Return j u m p x BackSpace Return");
             Frames(2);
             string shown = Run(() => Field<TextBlock>(console, "textBlock").Text);
-            Assert.Contains("Command", shown);
-            Assert.Contains("Unknown Command", shown);
+            Assert.EndsWith("Command\nUnknown Command\n> ", shown);
             Key("Escape");
             Assert.IsType<PlayState>(TopState);
             Key("grave");
@@ -174,6 +172,9 @@ namespace ZeroGame.Tests
             Vector3 start = Run(() => Me.Position);
             Assert.True(WaitFor(() => Vector3.Distance(Me.Position, start) > 0.05f, 30));
             Assert.True(Run(() => Vector3.Distance(Me.Position, other.Position) > Vector3.Distance(start, other.Position)));
+            Run(() => other.Position = Me.Position);
+            Frames(5);
+            Assert.True(Run(() => !float.IsNaN(Me.Position.Length()) && Me.Position != other.Position));
 
             Run(() => other.Position = Me.Position + Me.LookForward * 3);
             LookAt(Run(() => other.Position));
@@ -190,9 +191,11 @@ namespace ZeroGame.Tests
             Key("Escape");
             Assert.IsType<SetupState>(TopState);
             Assert.Null(Run(() => Me));
+            Assert.Equal(0, Run(() => TheGame.Components.OfType<FrameRateCounter>().Count()));
 
             Click(0.72f, 0.6f);
             Assert.True(WaitFor(() => PlayState.Loaded && Me != null && Me.ChoosingLoadout));
+            Assert.Equal(1, Run(() => TheGame.Components.OfType<FrameRateCounter>().Count()));
             Key("BackSpace");
             Assert.IsType<PlayState>(TopState);
             Key("Escape");
