@@ -90,12 +90,11 @@ namespace ZeroGame
 
         /// <summary>
         /// Routes players into allPlayers and everything else into standables. The match is on the
-        /// unqualified string "Human", so it must agree with what GetType().ToString() returns, or
-        /// players end up cast to IStandable.
+        /// full type name that GetType().ToString() returns, "ZeroGame.Human".
         /// </summary>
         public static void Register(ICollidable collidable)
         {
-            if (collidable.GetType().ToString() == "Human")
+            if (collidable.GetType().ToString() == "ZeroGame.Human")
                 allPlayers.Add((Human)collidable);
             else standables.Add((IStandable)collidable);
         }
@@ -116,6 +115,7 @@ namespace ZeroGame
             Vector3 playerCell;
             foreach (Human p in allPlayers)
             {
+                HashSet<IStandable> tested = new HashSet<IStandable>();
                 playerCell = new Vector3(
                                 (float) Math.Floor(p.Position.X),
                                 (float)Math.Floor(p.Position.Y),
@@ -129,9 +129,8 @@ namespace ZeroGame
                             if (collisionCells[i, j, k] != null) {
                                 foreach (IStandable s in collisionCells[i, j, k]) {
                                         // A standable that spans several of the scanned cells is
-                                        // tested once per cell, so the event can fire more than
-                                        // once per frame for the same pair.
-                                        if (s != null){
+                                        // tested only in the first of them.
+                                        if (s != null && tested.Add(s)){
                                         if (p.CollidesWith(s)) {
                                             // Raise StandableCollisionEvent
                                             if (StandableCollisionEvent != null) {
@@ -203,12 +202,14 @@ namespace ZeroGame
                         foreach (IStandable s in partitions[thread_id]) {
                             if (s.BoundingBox.Intersects(potentialCell)) {
                                 // Several threads can reach the same null cell and the same list
-                                // at once. This lazy create and Add carries no lock.
-                                if (collisionCells[i, j, k] == null) {
-                                    collisionCells[i, j, k] = new List<IStandable>(30);
+                                // at once, so the lazy create and Add take the grid's lock.
+                                lock (collisionCells) {
+                                    if (collisionCells[i, j, k] == null) {
+                                        collisionCells[i, j, k] = new List<IStandable>(30);
+                                    }
+                                    List<IStandable> temp = collisionCells[i, j, k];
+                                    temp.Add(s);
                                 }
-                                List<IStandable> temp = collisionCells[i, j, k];
-                                temp.Add(s);
                             }
                         }
                         // Each thread advances the loading bar once per cell, so all threads
@@ -223,8 +224,9 @@ namespace ZeroGame
 
         /// <summary>
         /// Marches along the ray cell by cell from its origin and returns the nearest standable
-        /// whose box it meets. dist is that hit's distance from the ray's origin. The loop only
-        /// ends on an accepted hit, and positions outside the grid are clamped onto the edge cells.
+        /// whose box it meets. dist is that hit's distance from the ray's origin. Positions outside
+        /// the grid are clamped onto the edge cells; a ray that leaves the grid for good without a
+        /// hit gives null and float.MaxValue.
         /// </summary>
         public static IStandable RayCollideStandable(Ray r, out float dist)
         {
@@ -300,12 +302,14 @@ namespace ZeroGame
 
                 if (!hit)
                 {
+                    BoundingBox grid = new BoundingBox(Vector3.Zero, CellSize * new Vector3(collisionCells.GetLength(0), collisionCells.GetLength(1), collisionCells.GetLength(2)));
+                    if (grid.Contains(lookAhead) == ContainmentType.Disjoint && !new Ray(lookAhead, r.Direction).Intersects(grid).HasValue)
+                        break;
                     position = lookAhead;
                 }
             }
 
-            // closestHit is measured along the whole ray from its origin, and is always set once
-            // the loop exits, so the float.MaxValue fallback does not come into play.
+            // closestHit is measured along the whole ray from its origin.
             dist = closestHit ?? float.MaxValue;
             return hitTarget;
         }
@@ -406,16 +410,16 @@ namespace ZeroGame
             partitions = Partition(standables, numThreads);
             
             collisionCells = new List<IStandable>[(int)(Math.Ceiling(maxx)), (int)(Math.Ceiling(maxy)), (int)(Math.Ceiling(maxz))];
-            // The factor 5 matches numThreads, since each thread ticks the bar once per cell. It
-            // multiplies upper bounds, not lengths, so for a 10x10x10 grid TotalItems is 5*729
-            // while the threads tick 5000 times.
-            GameStateManager.CurrentLoadingState.TotalItems = 5 * (collisionCells.GetUpperBound(0) * collisionCells.GetUpperBound(1) * collisionCells.GetUpperBound(2));
+            // The factor 5 matches numThreads, since each thread ticks the bar once per cell.
+            GameStateManager.CurrentLoadingState.TotalItems = 5 * (collisionCells.GetLength(0) * collisionCells.GetLength(1) * collisionCells.GetLength(2));
 
             for (int i = 0; i < numThreads; i++) {
                 resetEvents[i] = new ManualResetEvent(false);
                 ThreadPool.QueueUserWorkItem(new WaitCallback(LoadCellsThreaded), i);
             }
             WaitHandle.WaitAll(resetEvents);
+            foreach (ManualResetEvent resetEvent in resetEvents)
+                resetEvent.Close();
         }
 
         /// <summary>

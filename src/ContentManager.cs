@@ -113,10 +113,8 @@ namespace ZeroGame
                 System.Xml.Serialization.XmlSerializer xmlSerializer =
                     new System.Xml.Serialization.XmlSerializer(typeof(T));
 
-                var stream = (FileStream)TitleContainer.OpenStream(path);
-                returnValue = (T)xmlSerializer.Deserialize(stream);
-
-                stream.Close();
+                using (var stream = (FileStream)TitleContainer.OpenStream(path))
+                    returnValue = (T)xmlSerializer.Deserialize(stream);
             }
 
             return returnValue;
@@ -131,10 +129,8 @@ namespace ZeroGame
             System.Xml.Serialization.XmlSerializer xmlSerializer =
                 new System.Xml.Serialization.XmlSerializer(typeof(T));
 
-            var stream = File.Create(path);
-            xmlSerializer.Serialize(stream, data);
-
-            stream.Close();
+            using (var stream = File.Create(path))
+                xmlSerializer.Serialize(stream, data);
         }
 
         public static SpriteFont Font(string path)
@@ -323,7 +319,7 @@ namespace ZeroGame
                         float[] vertexData = new float[vertexBufferSize / sizeof(float)];
 
                         // Retrieve the vertex information
-                        meshPart.VertexBuffer.GetData<float>(vertexData);
+                        meshPart.VertexBuffer.GetData<float>(meshPart.VertexOffset * vertStride, vertexData, 0, vertexData.Length, sizeof(float));
 
                         // Iterate over the vertex buffer increasing it by the size of one
                         // vertex (in floats).

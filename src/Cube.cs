@@ -66,10 +66,10 @@ namespace ZeroGame
         {
             Vector3 checkDirection = (checkPosition - Position);
 
-            // Picks the axis with the largest distance to the centre as the face normal. Ties fall
-            // through to Z; for example, with (2,2,1) the result is ±Z.
-            if (Math.Abs(checkDirection.X) > Math.Abs(checkDirection.Y) && 
-                Math.Abs(checkDirection.X) > Math.Abs(checkDirection.Z))
+            // Picks the axis with the largest distance to the centre as the face normal. Ties go
+            // to the earlier axis; for example, with (2,2,1) the result is ±X.
+            if (Math.Abs(checkDirection.X) >= Math.Abs(checkDirection.Y) && 
+                Math.Abs(checkDirection.X) >= Math.Abs(checkDirection.Z))
             {
                 if (checkDirection.X > 0)
                 {
@@ -81,7 +81,7 @@ namespace ZeroGame
                 }
             }
             else if (Math.Abs(checkDirection.Y) > Math.Abs(checkDirection.X) &&
-                     Math.Abs(checkDirection.Y) > Math.Abs(checkDirection.Z))
+                     Math.Abs(checkDirection.Y) >= Math.Abs(checkDirection.Z))
             {
                 if (checkDirection.Y > 0)
                 {

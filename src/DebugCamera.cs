@@ -109,9 +109,6 @@ namespace ZeroGame
         /// </summary>
         public void InputManager_LookYEvent(object sender, InputEventArgs e)
         {
-            // Change the view direction by rotating the forward vector around the right axis.
-            this.Forward = Vector3.TransformNormal(this.Forward, Matrix.CreateFromAxisAngle(Vector3.Cross(this.Forward, this.Up), this.lookSpeed * -e.Magnitude));
-
             // Find the right axis normal to the forward and up vector.
             Vector3 right = Vector3.Cross(this.Forward, this.Up);
             // CreateFromAxisAngle needs a unit axis, and the raw cross product has the length of

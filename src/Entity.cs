@@ -88,8 +88,7 @@ namespace ZeroGame
             set
             {
                 position = value;
-                // A comparison with NaN is always false, so these checks never throw.
-                if (position.X == float.NaN || position.Y == float.NaN || position.Z == float.NaN)
+                if (float.IsNaN(position.X) || float.IsNaN(position.Y) || float.IsNaN(position.Z))
                 {
                     throw new ArgumentException("YOU FUCKING BROKE EVERYTHING");
                 }
@@ -112,13 +111,11 @@ namespace ZeroGame
             get { return orientation; }
             set
             {
-                // Same here: no == comparison with NaN is ever true, so the value is always
-                // stored.
-                if (value.M11 == float.NaN || value.M12 == float.NaN || value.M13 == float.NaN
-                || value.M14 == float.NaN || value.M21 == float.NaN || value.M22 == float.NaN
-                || value.M23 == float.NaN || value.M24 == float.NaN || value.M31 == float.NaN
-                || value.M32 == float.NaN || value.M33 == float.NaN || value.M34 == float.NaN
-                || value.M41 == float.NaN || value.M42 == float.NaN || value.M43 == float.NaN || value.M44 == float.NaN)
+                if (float.IsNaN(value.M11) || float.IsNaN(value.M12) || float.IsNaN(value.M13)
+                || float.IsNaN(value.M14) || float.IsNaN(value.M21) || float.IsNaN(value.M22)
+                || float.IsNaN(value.M23) || float.IsNaN(value.M24) || float.IsNaN(value.M31)
+                || float.IsNaN(value.M32) || float.IsNaN(value.M33) || float.IsNaN(value.M34)
+                || float.IsNaN(value.M41) || float.IsNaN(value.M42) || float.IsNaN(value.M43) || float.IsNaN(value.M44))
                     {
                         throw new ArgumentException("WHAT THE FUCK ARE YOU DOING?");
                 }

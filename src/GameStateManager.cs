@@ -64,14 +64,16 @@ namespace ZeroGame
         {
             //find first state to draw
             int drawStart = gameStates.Count-1;
-            // Moves down to the highest state with ConsumesDraw. If there is none, it ends at -1,
-            // which would index out of range in the next loop.
+            // Moves down to the highest state with ConsumesDraw. If there is none, every state
+            // is drawn from the bottom.
             for(;drawStart >= 0;drawStart--)
             {
                 if (gameStates[drawStart].ConsumesDraw)
                     break;
                 
             }
+            if (drawStart < 0)
+                drawStart = 0;
             //draw appropriate states
             for (; drawStart < gameStates.Count; drawStart++)
             {

@@ -498,9 +498,10 @@ namespace ZeroGame
                 {
 					Vector3 n = Vector3.Normalize(difference);
                     
-                    // In the air, speed is kept and the direction is mirrored about n, the unit
-                    // vector from the other player to this one, using 2(v̂·n)n − v̂.
-                    Velocity = Velocity.Length() * ((2 * Vector3.Dot(Vector3.Normalize(Velocity), n) * n) - Vector3.Normalize(Velocity));
+                    // In the air, speed is kept and a velocity toward the other player is reflected
+                    // off the plane whose normal is n, the unit vector from the other player to this
+                    // one, using v − 2(v·n)n; one already moving away is left as it is.
+                    Velocity = Velocity - 2 * Math.Min(Vector3.Dot(Velocity, n), 0) * n;
                 }
             }
         }

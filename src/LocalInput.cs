@@ -225,10 +225,9 @@ namespace ZeroGame {
     /// Returns true if the mouse is within a rectangle.
     /// </summary>
     public static bool MouseInRect(Rectangle rect) {
-      // Inclusive on every edge, so a cursor at rect.Right or rect.Bottom, one past the last
-      // pixel, still counts as inside.
-      return (singleton.mousePos.X >= rect.Left && singleton.mousePos.X <= rect.Right &&
-          singleton.mousePos.Y >= rect.Top && singleton.mousePos.Y <= rect.Bottom);
+      // rect.Right and rect.Bottom lie one past the last pixel, so they count as outside.
+      return (singleton.mousePos.X >= rect.Left && singleton.mousePos.X < rect.Right &&
+          singleton.mousePos.Y >= rect.Top && singleton.mousePos.Y < rect.Bottom);
     }
 
     /// <summary>

@@ -61,9 +61,9 @@ namespace ZeroGame
             InputManager.MenuSelectEvent += new EventHandler<InputEventArgs>(InputManager_MenuSelectEvent);
             InputManager.MenuBackEvent += new EventHandler<InputEventArgs>(InputManager_MenuBackEvent);
             
-            // Start the menu track only when playback sits at second 0. Coming back to the menu
-            // while music is already running does not restart it.
-            if (MediaPlayer.PlayPosition.Seconds == 0)
+            // Start the menu track only when playback sits within its first second. Coming back to
+            // the menu while music is already running does not restart it.
+            if (MediaPlayer.PlayPosition.TotalSeconds < 1)
             {
                 loadingMusic = Game.Content.Load<Song>("Sounds/Menu");
                 MediaPlayer.Volume = 1f;

@@ -253,14 +253,14 @@ namespace ZeroGame
                                 if (killed == client.UniqueIdentifier)
                                 {
                                     if (PlayerManager.LocalPlayerDead)
-                                        return;
+                                        break;
                                     PlayerManager.KillLocalPlayer();
                                 }
                                 else
                                 {
                                     Human killedRemote;
                                     if (!remotePlayers.TryGetValue(killed, out killedRemote) || !PlayerManager.PlayerList.Contains(killedRemote))
-                                        return;
+                                        break;
                                     // The remote victim leaves PlayerList but stays in
                                     // remotePlayers, so its Kills and Deaths survive until the
                                     // Respawned message.

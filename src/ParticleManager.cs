@@ -150,8 +150,8 @@ namespace ZeroGame
             Ray r = new Ray(position, velocity);
             float dist;
             ICollidable target = CollisionManager.RayCollideCollidable(r, out dist);
-            // This assumes the ray hit something; a null target throws here.
-            if (target.GetType() == typeof(Human)) dist = Vector3.Distance(((Human)target).Position, position); //if it's a player recalculate distance
+            // A ray that hits nothing gives a null target, whose trail flies on.
+            if (target != null && target.GetType() == typeof(Human)) dist = Vector3.Distance(((Human)target).Position, position); //if it's a player recalculate distance
 
             singleton.projectiles.Add(new ZeroProjectile(new ParticleEmitter(singleton.particleSystems[particleSystem], singleton.particleSystems[particleSystem].Settings.ProjectileParticlesPerSecond, position), position, velocity, 0, dist, target));
         }

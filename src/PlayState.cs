@@ -246,11 +246,11 @@ namespace ZeroGame
 
             foreach (Cube cube in boxes)
             {
-                // Fades tinted cubes back toward white. Adding (0,1,1) sets green and blue to full
-                // at once; the red channel is left unchanged.
+                // Fades tinted cubes back toward white. Color(0,1,1) adds 1/255 to green and blue
+                // each frame, up to full; the red channel is left unchanged.
                 if (cube.Hue != Vector3.One)
                 {
-                    cube.Hue += new Color(0,1,1).ToVector3();
+                    cube.Hue = Vector3.Min(cube.Hue + new Color(0,1,1).ToVector3(), Vector3.One);
                 }
             }
 

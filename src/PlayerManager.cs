@@ -92,7 +92,7 @@ namespace ZeroGame
         {
             respawnText = new TextBlock(HUDManager.SpriteBatch, HUDManager.DefaultFont, "Click to respawn");
             respawnText.Scale = new Vector2(2f);
-            // Text is centred with its unscaled width although drawn at twice the scale.
+            // Width includes the scale, so the text is centred at twice its size.
             respawnText.Position = new Vector2(
                 (GraphicsDevice.Viewport.Width - respawnText.Width) / 2f,
                 GraphicsDevice.Viewport.Height / 3);

@@ -101,9 +101,9 @@ namespace ZeroGame
                 // Inverting a look-at view matrix from the end toward the start gives a world
                 // matrix that puts the local origin at the ray's end and maps local -Z toward the
                 // start, so the barbs trail back along the shaft. Left replaces Up when Direction
-                // equals Up exactly, because a look-at needs an up vector that is not parallel to
-                // the viewing direction.
-                effect.World = Matrix.Invert(Matrix.CreateLookAt(verts[1].Position, verts[0].Position, ray.Direction == Vector3.Up ? Vector3.Left : Vector3.Up));
+                // points straight up or down, because a look-at needs an up vector that is not
+                // parallel to the viewing direction.
+                effect.World = Matrix.Invert(Matrix.CreateLookAt(verts[1].Position, verts[0].Position, Vector3.Cross(ray.Direction, Vector3.Up) == Vector3.Zero ? Vector3.Left : Vector3.Up));
                 pass.Apply();
 
                 graphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.LineList, arrowVerts, 0, 5, arrowIndexs, 0, 4);

@@ -1,8 +1,9 @@
 /*
  * Keeps a log of lines in the inherited Text, one per newline, alongside a list of the times at
- * which the lines arrived. AddTextLine appends a line and sets a flag, and the next Update stamps
- * it with the current game time, so Update must run every frame. Update drops the first line of
- * Text and one time whenever more than MaxNum times are held or a line is older than SecInterval.
+ * which the lines arrived. AddTextLine appends a line and counts it, and the next Update stamps
+ * each counted line with the current game time, so Update must run every frame. Update drops the
+ * first line of Text and one time whenever more than MaxNum times are held or a line is older
+ * than SecInterval.
  */
 using System;
 using System.Collections.Generic;
@@ -18,7 +19,7 @@ namespace ZeroGame {
   /// </summary>
   public class ScrollingTextBlock : TextBlock {
     List<TimeSpan> times;
-    bool addTime;
+    int addTime;
     int maxNum = 5; // Number of lines to keep on screen at once.
     int secInterval = 5; // Number of seconds each line should be visible before clearing.
     public int MaxNum { get { return maxNum; } set { maxNum = value; } }
@@ -28,7 +29,7 @@ namespace ZeroGame {
       Vector2 scale, string text, Color tint) : base(spriteBatch, font, origin, position, rotation,
         scale, text, tint) {
       times = new List<TimeSpan>();
-      addTime = false;
+      addTime = 0;
     }
 
     public ScrollingTextBlock(SpriteBatch spriteBatch, SpriteFont font, string text)
@@ -44,14 +45,13 @@ namespace ZeroGame {
     /// lines should be removed due to time. Removes if passed.
     /// </summary>
     public void Update(GameTime gameTime) {
-      if (addTime) {
+      for (; addTime > 0; addTime--) {
         times.Add(gameTime.TotalGameTime);
-        addTime = false;
       }
       for (int i = 0; i < times.Count; i++) {
         // i-- re-examines the index that shifted down; with MaxNum 5 and six times, the first pass
         // removes the oldest line and its time, after which the count check passes.
-        if (!(times.Count <= maxNum && (gameTime.TotalGameTime.Subtract(times[i])).Seconds <= secInterval)) {
+        if (!(times.Count <= maxNum && (gameTime.TotalGameTime.Subtract(times[i])).TotalSeconds <= secInterval)) {
           // When the first newline is the last character, only one line remains and Text becomes
           // empty; otherwise everything up to and including the first newline is cut, so "a\nb\n"
           // becomes "b\n".
@@ -67,7 +67,7 @@ namespace ZeroGame {
     /// <param name="text">The line of text to add</param>
     public void AddTextLine(String text) {
       Text += text + "\n";
-      addTime = true;
+      addTime++;
     }
   }
 }

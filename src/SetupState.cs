@@ -54,9 +54,9 @@ namespace ZeroGame
             InputManager.MenuSelectEvent += new EventHandler<InputEventArgs>(InputManager_MenuSelectEvent);
             InputManager.MenuBackEvent += new EventHandler<InputEventArgs>(InputManager_MenuBackEvent);
 
-            // Music starts only when the player sits at zero seconds, so returning to this menu
-            // while the song plays does not restart it.
-            if (MediaPlayer.PlayPosition.Seconds == 0)
+            // Music starts only when the player sits within its first second, so returning to this
+            // menu while the song plays does not restart it.
+            if (MediaPlayer.PlayPosition.TotalSeconds < 1)
             {
                 loadingMusic = Game.Content.Load<Song>("Sounds/Menu");
                 MediaPlayer.Volume = 1f;

@@ -97,6 +97,10 @@ namespace ZeroGame
                 NetworkManager.PlayNetworkSound("ShotgunShell", PlayerManager.LocalPlayer.Position);
                 System.Threading.Thread.Sleep(shellLength);
             }
+            if (PlayerManager.LocalPlayer == null)
+            {
+                return;
+            }
             SoundManager.PlayCue("ShotgunCock", PlayerManager.LocalPlayer.Position);
             NetworkManager.PlayNetworkSound("ShotgunCock", PlayerManager.LocalPlayer.Position);
         }

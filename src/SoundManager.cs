@@ -64,9 +64,9 @@ namespace ZeroGame
         }
         public static void Walk()
         {
-            // This fires only when the accumulated milliseconds are an exact multiple of
-            // walkInterval: at 200 it plays and resets, and at 215 it waits.
-            if (time % walkInterval == 0)
+            // This fires once the accumulated milliseconds reach walkInterval: at 190 it waits,
+            // and at 200 or 215 it plays and resets.
+            if (time >= walkInterval)
             {
                 soundBank.PlayCue("Walk");
                 NetworkManager.PlayNetworkSound("Walk", PlayerManager.LocalPlayer.Position);

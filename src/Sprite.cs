@@ -217,9 +217,9 @@ namespace ZeroGame
 
         public void CenterOrigin()
         {
-            // Uses Width and Height, which include the current scale. For example, a 64x32 texture
-            // at scale One gets the origin (32,16).
-            this.origin = new Vector2(Width / 2, Height / 2);
+            // The origin is in source pixels, so the scale is taken back out of Width and Height.
+            // For example, a 64x32 texture gets the origin (32,16) at any scale.
+            this.origin = new Vector2(Width / this.scale.X / 2, Height / this.scale.Y / 2);
         }
 
         #endregion

@@ -107,8 +107,9 @@ namespace ZeroGame {
     /// Sets this TextBlock's origin to its center.
     /// </summary>
     public void CenterOrigin() {
-      // Measures the text as it is now, so it must be called again after Text changes.
-      origin = new Vector2(Width / 2, Height / 2);
+      // Measures the text as it is now, so it must be called again after Text changes. The
+      // origin is in unscaled text units, so the scale is left out.
+      origin = font.MeasureString(text) / 2;
     }
   }
 }

@@ -295,14 +295,14 @@ namespace ZeroGame
         }
 
         /// <summary>
-        /// Nothing starts when the magazine is already full or the reserve is empty. The check and
-        /// the flag run on the caller's thread before the refill thread starts, so GoodToShoot is
-        /// blocked at once.
+        /// Nothing starts when a reload is already running, the magazine is already full or the
+        /// reserve is empty. The check and the flag run on the caller's thread before the refill
+        /// thread starts, so GoodToShoot is blocked at once.
         /// </summary>
         public virtual void Reload() 
         {
             
-            if (currentMagazineCapacity < maxMagazineCapacity && currentAmmoCapacity > 0)
+            if (!reloading && currentMagazineCapacity < maxMagazineCapacity && currentAmmoCapacity > 0)
             {   
                 reloading = true;
                 Thread reloadThread = new Thread(new ThreadStart(Reloading));

@@ -142,6 +142,9 @@ namespace ZeroGame
         {
             InputManager.MenuBackEvent += this.parentState.InputManager_MenuBackEvent;
 
+            background.Dispose();
+            red.Dispose();
+            spriteBatch.Dispose();
             base.UnloadContent();
         }
 
@@ -217,6 +220,10 @@ namespace ZeroGame
 
             spriteBatch.Begin();
 
+            // Begin uses the default deferred mode, so draws appear in call order and this
+            // translucent fill, drawn first, lies behind the highlights, pictures and labels.
+            spriteBatch.Draw(background, spriteArea, Color.White);
+
             // Picks the highlight by the weapon's full type name. A type outside these three cases
             // keeps the previous rectangle, which starts empty and so draws nothing.
             switch (primary.GetType().ToString())
@@ -261,10 +268,6 @@ namespace ZeroGame
             barretS.Render();
             shotgunS.Render();
             sText.Render();
-
-            // Begin uses the default deferred mode, so draws appear in call order and this
-            // translucent fill is laid over the highlights, pictures and labels drawn before it.
-            spriteBatch.Draw(background, spriteArea, Color.White);
 
             spriteBatch.End();
 

@@ -6,8 +6,8 @@ namespace ZeroGame
     public abstract class ZeroGameComponent : GameComponent
     {
         /// <summary>
-        /// Initialize is called here, from the constructor, so a component is set up as soon as it
-        /// is created.
+        /// The framework's own Initialize runs here, from the constructor. A subclass's Initialize
+        /// runs when its owner activates it, paired with Deinitialize.
         /// </summary>
         public ZeroGameComponent(Game game)
             : base(game)

@@ -75,6 +75,14 @@ namespace ZeroGame.Tests
                 Lidgren.Network.Xna.XnaExtensions.Write(m, new Vector3(0, 0, 1));
             });
             Assert.True(WaitFor(() => Field<System.Collections.IList>(Particles(ParticleSystems.Tracer), "particles").Count > 0, 60));
+
+            // Walking for a second sends a footstep every fifth of one.
+            long me = Run(() => Me.ID);
+            int steps = rival.Count(ZeroMessageTypes.Sound, me);
+            Xdotool("keydown w");
+            Frames(60);
+            Xdotool("keyup w");
+            Assert.True(System.Threading.SpinWait.SpinUntil(() => rival.Count(ZeroMessageTypes.Sound, me) - steps >= 4, 5000));
         }
 
         [Fact]

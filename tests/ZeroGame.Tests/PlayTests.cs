@@ -128,6 +128,12 @@ namespace ZeroGame.Tests
             Xdotool("keyup space");
             Assert.True(WaitFor(() => Me.Attached, 300));
             Assert.Contains("Land", Run(() => PlayingCues()));
+
+            // A camera whose up is the opposite of the surface's turns over without NaN.
+            FirstPersonCamera camera = Run(() => (FirstPersonCamera)Me.FirstPersonCamera);
+            Run(() => camera.Up = -Me.Up);
+            for (int i = 0; i < 3; i++)
+                Assert.False(Run(() => float.IsNaN(camera.Up.X)));
         }
 
         [Fact]

@@ -107,6 +107,18 @@ namespace ZeroGame.Tests
             Xdotool("keyup d");
             Frames(2);
             Assert.True(moving > still);
+
+            // Two notifications in one frame both leave when their time is up.
+            NotificationArea area = Run(() => Field<NotificationArea>(Play, "notificationArea"));
+            ScrollingTextBlock lines = Run(() => Field<ScrollingTextBlock>(area, "output"));
+            Run(() =>
+            {
+                lines.SecInterval = 1;
+                area.NetworkManager_NotificationMessage(null, new TextEventArgs("first"));
+                area.NetworkManager_NotificationMessage(null, new TextEventArgs("second"));
+            });
+            Assert.True(WaitFor(() => !lines.Text.Contains("first") && !lines.Text.Contains("second"), 300));
+            Run(() => lines.SecInterval = 5);
         }
 
         [Fact]
@@ -118,6 +130,12 @@ namespace ZeroGame.Tests
             Vector3 from = Run(() => CameraManager.ActiveCamera.Position);
             Key("Up");
             Assert.NotEqual(from, Run(() => CameraManager.ActiveCamera.Position));
+            // 50 pixels down pitch the view down by 50 * LookSpeed radians, once.
+            System.Func<float> pitch = () => Run(() => (float)System.Math.Acos(Vector3.Dot(Vector3.Normalize(CameraManager.ActiveCamera.Forward), Vector3.Up)));
+            float level = pitch();
+            Xdotool("mousemove_relative -- 0 50");
+            Frames(5);
+            Assert.InRange(pitch() - level, 0.14f, 0.16f);
             Key("v");
             Assert.IsType<FirstPersonCamera>(Run(() => CameraManager.ActiveCamera));
             Assert.True(Run(() => !PlayerManager.RenderLocalPlayer && HUDManager.DrawHUD));
@@ -182,12 +200,29 @@ namespace ZeroGame.Tests
             Press(1);
             ParticleSystem burst = Run(() => Particles(ParticleSystems.HumanHit));
             Assert.True(WaitFor(() => Field<IList>(burst, "particles").Count == 100, 30));
+
+            // In the air, a player flying into another bounces back.
+            Vector3 right = Run(() => Me.Orientation.Right);
+            Run(() =>
+            {
+                Me.Attached = false;
+                Me.Position += Me.Up;
+                other.Position = Me.Position + right * 0.3f;
+                Me.Velocity = right;
+            });
+            Assert.True(WaitFor(() => Vector3.Dot(Me.Velocity, right) < 0, 10));
+            Assert.True(WaitFor(() => Me.Attached, 300));
             Run(() => PlayerManager.RemovePlayer(other));
         }
 
         [Fact]
         public void B20_EscapeLeavesPlayAndConnectWorksAgain()
         {
+            // Leaving while the shotgun loads its last shell.
+            Key("2");
+            Run(() => Me.CurrentGun.CurrentMagazineCapacity = Me.CurrentGun.MaxMagazineCapacity - 1);
+            Key("r");
+            Assert.IsType<Shotgun>(Run(() => Me.CurrentGun));
             Key("Escape");
             Assert.IsType<SetupState>(TopState);
             Assert.Null(Run(() => Me));

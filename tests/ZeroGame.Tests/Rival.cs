@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
 using System.Threading;
 using Lidgren.Network;
@@ -54,6 +55,13 @@ namespace ZeroGame.Tests
                 Pump();
                 return Received.Contains(new KeyValuePair<long, ZeroMessageTypes>(about, type));
             }, 10000);
+        }
+
+        /// <summary>Reads what has arrived and counts the messages of the type about the player.</summary>
+        public int Count(ZeroMessageTypes type, long about)
+        {
+            Pump();
+            return Received.Count(m => m.Key == about && m.Value == type);
         }
 
         /// <summary>Reads every message that has arrived; the connection's status follows the reads.</summary>

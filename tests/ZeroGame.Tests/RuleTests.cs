@@ -29,6 +29,16 @@ namespace ZeroGame.Tests
                 IStandable ceiling = CollisionManager.RayCollideStandable(new Ray(new Vector3(12, 4, 12), Vector3.Up), out dist);
                 Assert.Equal(new Vector3(0, -1, 0), Assert.IsType<Wall>(ceiling).Normal);
                 Assert.InRange(dist, 3.9f, 4.1f);
+
+                // A ray that meets nothing ends, and its tracer flies on.
+                Assert.Null(CollisionManager.RayCollideStandable(new Ray(new Vector3(12, 9, 12), Vector3.Up), out dist));
+                Assert.Equal(float.MaxValue, dist);
+                ParticleManager.AddProjectile(ParticleSystems.Tracer, new Vector3(12, 9, 12), Vector3.Up);
+
+                Human player = new Human(TheGame, ContentManager.Model("soldier"), new Vector3(0, 0.05f, 0), new Vector3(0, 0, 1),
+                    new Vector3(12, 1, 12), Matrix.Identity, new Vector3(0.4f));
+                CollisionManager.Register(player);
+                Assert.True(CollisionManager.AllPlayers.Remove(player));
             });
         }
 
