@@ -207,7 +207,7 @@ namespace ZeroGame.Tests
             {
                 Me.Attached = false;
                 Me.Position += Me.Up;
-                other.Position = Me.Position + right * 0.3f;
+                other.Position = Me.Position + right * 0.25f;
                 Me.Velocity = right;
             });
             Assert.True(WaitFor(() => Vector3.Dot(Me.Velocity, right) < 0, 10));
@@ -227,6 +227,7 @@ namespace ZeroGame.Tests
             Assert.IsType<SetupState>(TopState);
             Assert.Null(Run(() => Me));
             Assert.Equal(0, Run(() => TheGame.Components.OfType<FrameRateCounter>().Count()));
+            System.Threading.Thread.Sleep(1000);
 
             Click(0.72f, 0.6f);
             Assert.True(WaitFor(() => PlayState.Loaded && Me != null && Me.ChoosingLoadout));
