@@ -234,6 +234,7 @@ namespace ZeroGame
             bool hit = false;
             Vector3 position = r.Position;
             float? closestHit = null;
+            BoundingBox grid = new BoundingBox(Vector3.Zero, CellSize * new Vector3(collisionCells.GetLength(0), collisionCells.GetLength(1), collisionCells.GetLength(2)));
 
             while (!hit)
             {
@@ -302,7 +303,6 @@ namespace ZeroGame
 
                 if (!hit)
                 {
-                    BoundingBox grid = new BoundingBox(Vector3.Zero, CellSize * new Vector3(collisionCells.GetLength(0), collisionCells.GetLength(1), collisionCells.GetLength(2)));
                     if (grid.Contains(lookAhead) == ContainmentType.Disjoint && !new Ray(lookAhead, r.Direction).Intersects(grid).HasValue)
                         break;
                     position = lookAhead;

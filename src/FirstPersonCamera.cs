@@ -80,7 +80,9 @@ namespace ZeroGame
             // Past about 4° (0.0698 rad) it rotates by at most InterpolationSpeed each update
             // (5.625° by default). Below that it snaps to the target. At 180° the cross product is
             // zero, so it turns about Forward instead.
-            Vector3 axis = Vector3.Cross(Up, targetUp) == Vector3.Zero ? Forward : Vector3.Cross(Up, targetUp);
+            Vector3 axis = Vector3.Cross(Up, targetUp);
+            if (axis == Vector3.Zero)
+                axis = Forward;
             if (angle > 0.06981317202250163) // ~4 degrees
                 Up = Vector3.Transform(Up, Matrix.CreateFromAxisAngle(Vector3.Normalize(axis), MathHelper.Clamp((float)Math.Acos(Vector3.Dot(targetUp, Up)), 0, InterpolationSpeed)));
             else
