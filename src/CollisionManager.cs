@@ -89,12 +89,11 @@ namespace ZeroGame
         #endregion
 
         /// <summary>
-        /// Routes players into allPlayers and everything else into standables. The match is on the
-        /// full type name that GetType().ToString() returns, "ZeroGame.Human".
+        /// Routes players into allPlayers and everything else into standables.
         /// </summary>
         public static void Register(ICollidable collidable)
         {
-            if (collidable.GetType().ToString() == "ZeroGame.Human")
+            if (collidable.GetType() == typeof(Human))
                 allPlayers.Add((Human)collidable);
             else standables.Add((IStandable)collidable);
         }

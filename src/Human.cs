@@ -658,9 +658,8 @@ namespace ZeroGame
             }
             else
             {
-                // The weapon type is matched by its full type name. The sniper zooms to π/10 (18°)
-                // and every other gun to π/5.2 (about 34.6°).
-                if (currentGun.GetType().ToString() == "ZeroGame.Sniper")
+                // The sniper zooms to π/10 (18°) and every other gun to π/5.2 (about 34.6°).
+                if (currentGun.GetType() == typeof(Sniper))
                     FirstPersonCamera.ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver2 / 5, Game.GraphicsDevice.Viewport.AspectRatio, 0.01f, 1000.0f);
                 else
                     FirstPersonCamera.ProjectionMatrix = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4 / 1.3f, Game.GraphicsDevice.Viewport.AspectRatio, 0.01f, 1000.0f);

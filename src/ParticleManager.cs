@@ -72,7 +72,7 @@ namespace ZeroGame
                 // then the projectile is removed.
                 if (projectile.CurrentDistance >= projectile.MaxDistance)
                 {
-                    if (projectile.Target != null && projectile.Target.GetType().ToString() == "ZeroGame.Cube")
+                    if (projectile.Target != null && projectile.Target.GetType() == typeof(Cube))
                     {
                         ((Cube)projectile.Target).Hue = new Vector3(1f, 0f, 0f);
                     }

@@ -88,9 +88,9 @@ namespace ZeroGame
             // A dead local player gets no HUD at all, not even the ammo counter.
             if (!PlayerManager.LocalPlayerDead)
             {
-                // The sniper is recognised by its full runtime type name. The overlay replaces
-                // both the crosshair and the weapon model only while the player is also scoped.
-                if (PlayerManager.LocalPlayer.CurrentGun.GetType().ToString() == "ZeroGame.Sniper" && PlayerManager.LocalPlayer.Scoped)
+                // The overlay replaces both the crosshair and the weapon model only while the
+                // player holds the sniper and is also scoped.
+                if (PlayerManager.LocalPlayer.CurrentGun.GetType() == typeof(Sniper) && PlayerManager.LocalPlayer.Scoped)
                 {
                     ScopedSniper();
                 }

@@ -228,16 +228,16 @@ namespace ZeroGame
             // keeps the previous rectangle, which starts empty and so draws nothing.
             switch (primary.GetType().ToString())
             {
-                case ("ZeroGame.AssaultRifle"):
+                case "ZeroGame.AssaultRifle":
                     // Built from Position and size the same way DestinationRectangle is for a zero
                     // origin, so the red block lies under exactly the area the click handler
                     // tests.
                     selectedP = new Rectangle((int)m16P.Position.X, (int)m16P.Position.Y, (int)m16P.Width, (int)m16P.Height);
                     break;
-                case ("ZeroGame.Sniper"):
+                case "ZeroGame.Sniper":
                     selectedP = new Rectangle((int)barretP.Position.X, (int)barretP.Position.Y, (int)barretP.Width, (int)barretP.Height);
                     break;
-                case ("ZeroGame.Shotgun"):
+                case "ZeroGame.Shotgun":
                     selectedP = new Rectangle((int)shotgunP.Position.X, (int)shotgunP.Position.Y, (int)shotgunP.Width, (int)shotgunP.Height);
                     break;
             }
@@ -246,13 +246,13 @@ namespace ZeroGame
 
             switch (secondary.GetType().ToString())
             {
-                case ("ZeroGame.AssaultRifle"):
+                case "ZeroGame.AssaultRifle":
                     selectedS = new Rectangle((int)m16S.Position.X, (int)m16S.Position.Y, (int)m16S.Width, (int)m16S.Height);
                     break;
-                case ("ZeroGame.Sniper"):
+                case "ZeroGame.Sniper":
                     selectedS = new Rectangle((int)barretS.Position.X, (int)barretS.Position.Y, (int)barretS.Width, (int)barretS.Height);
                     break;
-                case ("ZeroGame.Shotgun"):
+                case "ZeroGame.Shotgun":
                     selectedS = new Rectangle((int)shotgunS.Position.X, (int)shotgunS.Position.Y, (int)shotgunS.Width, (int)shotgunS.Height);
                     break;
             }
