@@ -186,7 +186,7 @@ namespace ZeroGame
         /// bounding box intersects, then signals its reset event.
         /// </summary>
         private static void LoadCellsThreaded(Object o) {
-            int thread_id = (int)o;
+            int threadId = (int)o;
             for (int i = 0; i <= collisionCells.GetUpperBound(0); i++) {
                 for (int j = 0; j <= collisionCells.GetUpperBound(1); j++) {
                     for (int k = 0; k <= collisionCells.GetUpperBound(2); k++) {
@@ -198,7 +198,7 @@ namespace ZeroGame
                                             (j + 1) * CellSize,
                                             (k + 1) * CellSize));
 
-                        foreach (IStandable s in partitions[thread_id]) {
+                        foreach (IStandable s in partitions[threadId]) {
                             if (s.BoundingBox.Intersects(potentialCell)) {
                                 // Several threads can reach the same null cell and the same list
                                 // at once, so the lazy create and Add take the grid's lock.
@@ -218,7 +218,7 @@ namespace ZeroGame
                 }
             }
             // The caller blocks on WaitAll until each worker has signalled its own event.
-            resetEvents[thread_id].Set();
+            resetEvents[threadId].Set();
         }
 
         /// <summary>
@@ -289,11 +289,11 @@ namespace ZeroGame
                                             (cellYLookAhead + 1) * CellSize,
                                             (cellZLookAhead + 1) * CellSize));
 
-                            float? rayIntesect = r.Intersects(lookAheadCell);
+                            float? lookAheadIntersect = r.Intersects(lookAheadCell);
                             // A box stored in this cell may reach beyond it. If the ray enters the
                             // next cell before the hit distance, a nearer box could lie there, so
                             // the hit is dropped and the march goes on.
-                            if (rayIntesect.HasValue && rayIntesect.Value < closestHit)
+                            if (lookAheadIntersect.HasValue && lookAheadIntersect.Value < closestHit)
                             {
                                 hit = false;
                             }

@@ -102,10 +102,10 @@ namespace ZeroGame
             // shown.
             if (MediaPlayer.State.Equals(MediaState.Stopped))
             {
-                var background = Game.Content.Load<Song>("Sounds/background");
+                var music = Game.Content.Load<Song>("Sounds/background");
 
                 MediaPlayer.Volume = 1.0f;
-                MediaPlayer.Play(background);
+                MediaPlayer.Play(music);
             }
 
             // Recomputed each frame so a change in resolution is picked up without reloading.

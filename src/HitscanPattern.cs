@@ -20,12 +20,12 @@ namespace ZeroGame
         public Human Fire(Vector3 position, Vector3 direction)
         {
             Ray bullet = new Ray(position, direction);
-            float sPlane1, sPlane2;
-            IStandable toDamage = CollisionManager.RayCollideStandable(bullet, out sPlane1);
-            Human pDamage = CollisionManager.RayCollidePlayer(bullet, out sPlane2);
+            float standableDistance, playerDistance;
+            IStandable standableHit = CollisionManager.RayCollideStandable(bullet, out standableDistance);
+            Human playerHit = CollisionManager.RayCollidePlayer(bullet, out playerDistance);
 
-            if(sPlane2 < sPlane1)
-                return pDamage;
+            if(playerDistance < standableDistance)
+                return playerHit;
 
             return null;
         }

@@ -18,13 +18,13 @@ namespace ZeroGame
         private GraphicsDeviceManager graphics = null;
         private SpriteBatch spriteBatch;
         private Texture2D backgroundTexture;
-        private Texture2D redLogoTexture;
+        private Texture2D blueLogoTexture;
         private Texture2D selectTexture;
         private SpriteFont font;
         private Sprite background;
         private Sprite logo;
         private Sprite select;
-        private Song loadingMusic;
+        private Song music;
         private TextBlock play;
         private TextBlock credits;
         private TextBlock quit;
@@ -65,9 +65,9 @@ namespace ZeroGame
             // the menu while music is already running does not restart it.
             if (MediaPlayer.PlayPosition.TotalSeconds < 1)
             {
-                loadingMusic = Game.Content.Load<Song>("Sounds/Menu");
+                music = Game.Content.Load<Song>("Sounds/Menu");
                 MediaPlayer.Volume = 1f;
-                MediaPlayer.Play(loadingMusic);
+                MediaPlayer.Play(music);
             }
             
             base.Initialize();
@@ -88,12 +88,12 @@ namespace ZeroGame
 
             spriteBatch = new SpriteBatch(Game.GraphicsDevice);
             backgroundTexture = Game.Content.Load<Texture2D>("Textures/Background");
-            redLogoTexture = Game.Content.Load<Texture2D>("Textures/blueLogo");
+            blueLogoTexture = Game.Content.Load<Texture2D>("Textures/blueLogo");
             font = Game.Content.Load<SpriteFont>("Fonts/ArialBold");
             selectTexture = Game.Content.Load<Texture2D>("Textures/Select");
 
             background = new Sprite(spriteBatch, backgroundTexture);
-            logo = new Sprite(spriteBatch, redLogoTexture);
+            logo = new Sprite(spriteBatch, blueLogoTexture);
             select = new Sprite(spriteBatch, selectTexture);
             select.Tint = Color.Blue;
             play = new TextBlock(spriteBatch, font, "Play");
@@ -117,9 +117,9 @@ namespace ZeroGame
             // Once the menu track ends, switch to the background track.
             if (MediaPlayer.State.Equals(MediaState.Stopped))
             {
-                loadingMusic = Game.Content.Load<Song>("Sounds/background");
+                music = Game.Content.Load<Song>("Sounds/background");
                 MediaPlayer.Volume = 1f;
-                MediaPlayer.Play(loadingMusic);
+                MediaPlayer.Play(music);
             }
             // update scale to match the resolution, relative to the default
             // back buffer size.

@@ -129,11 +129,11 @@ namespace ZeroGame
                 {
                     case NetIncomingMessageType.DiscoveryResponse:
                         //Connect him to the guy on the other side
-                        NetOutgoingMessage produceName = client.CreateMessage();
-                        produceName.Write(name);
+                        NetOutgoingMessage hail = client.CreateMessage();
+                        hail.Write(name);
                         // The hail message passes this client's name to the endpoint that answered
                         // discovery.
-                        client.Connect(im.SenderEndPoint, produceName);
+                        client.Connect(im.SenderEndPoint, hail);
 
                         connected = true;
                         // The id checks below compare incoming ids with this same identifier to

@@ -20,7 +20,7 @@ namespace ZeroGame
         public static bool Loaded { get { return !justStarted; } }
         DebugCamera debugCamera;
         FirstPersonCamera fpCamera;
-        FrameRateCounter physStats;
+        FrameRateCounter frameRateCounter;
 
         ChatClient chatClient;
         NotificationArea notificationArea;
@@ -194,8 +194,8 @@ namespace ZeroGame
             // the debug camera is used.
             PlayerManager.RenderLocalPlayer = false;
 
-            physStats = new FrameRateCounter(Game);
-            Game.Components.Add(physStats);
+            frameRateCounter = new FrameRateCounter(Game);
+            Game.Components.Add(frameRateCounter);
 
             DebugShapeRenderer.Initialize(GraphicsDevice);
             GameStateManager.CurrentLoadingState.IncrementLoadingBar(0.05f);
@@ -217,8 +217,8 @@ namespace ZeroGame
 
             PlayerManager.RemovePlayer(human);
 
-            Game.Components.Remove(physStats);
-            physStats.Dispose();
+            Game.Components.Remove(frameRateCounter);
+            frameRateCounter.Dispose();
 
             CollisionManager.Reset();
             ParticleManager.RemoveAllParticles();

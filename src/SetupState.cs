@@ -17,10 +17,10 @@ namespace ZeroGame
     {
         private GraphicsDeviceManager graphics;
         private SpriteBatch spriteBatch;
-        private Texture2D backgroundTexture, redLogoTexture, selectTexture;
+        private Texture2D backgroundTexture, blueLogoTexture, selectTexture;
         private SpriteFont font;
         private Sprite background, logo, select;
-        private Song loadingMusic;
+        private Song music;
         private TextBlock back, connect, name, ip, nameEntry, ipEntry;
         private float xScale, yScale;
 
@@ -58,9 +58,9 @@ namespace ZeroGame
             // menu while the song plays does not restart it.
             if (MediaPlayer.PlayPosition.TotalSeconds < 1)
             {
-                loadingMusic = Game.Content.Load<Song>("Sounds/Menu");
+                music = Game.Content.Load<Song>("Sounds/Menu");
                 MediaPlayer.Volume = 1f;
-                MediaPlayer.Play(loadingMusic);
+                MediaPlayer.Play(music);
             }
             
             base.Initialize();
@@ -86,12 +86,12 @@ namespace ZeroGame
             spriteBatch = new SpriteBatch(Game.GraphicsDevice);
 
             backgroundTexture = Game.Content.Load<Texture2D>("Textures/Background");
-            redLogoTexture = Game.Content.Load<Texture2D>("Textures/blueLogo");
+            blueLogoTexture = Game.Content.Load<Texture2D>("Textures/blueLogo");
             font = Game.Content.Load<SpriteFont>("Fonts/ArialBold");
             selectTexture = Game.Content.Load<Texture2D>("Textures/Select");
 
             background = new Sprite(spriteBatch, backgroundTexture);
-            logo = new Sprite(spriteBatch, redLogoTexture);
+            logo = new Sprite(spriteBatch, blueLogoTexture);
             select = new Sprite(spriteBatch, selectTexture);
 
             back = new TextBlock(
@@ -197,23 +197,23 @@ namespace ZeroGame
                     isSelected = false;
             }
 
-            string heh;
+            string entry;
             if (isTypingName)
             {
-                heh = nameEntry.Text;
+                entry = nameEntry.Text;
                 // ReadKeyboardInput edits the text in place; the result goes back into the block
                 // on every frame, Enter or not.
-                LocalInput.ReadKeyboardInput(ref heh);
+                LocalInput.ReadKeyboardInput(ref entry);
                 if (LocalInput.KeyboardKeyJustPressed(Keys.Enter))
                 {
                     // An empty name falls back to "Player" so the client never connects with a
                     // blank name.
-                    if (heh != "")
-                        NetworkManager.ClientName = heh;
+                    if (entry != "")
+                        NetworkManager.ClientName = entry;
                     else
                     {
                         NetworkManager.ClientName = "Player";
-                        heh = "Player";
+                        entry = "Player";
                     }
                     isTypingName = false;
 
@@ -221,29 +221,29 @@ namespace ZeroGame
                     // actions; it is restored only when Enter ends the edit.
                     InputManager.Active = true;
                 }
-                nameEntry.Text = heh;
+                nameEntry.Text = entry;
             }
 
             if (isTypingIP)
             {
-                heh = ipEntry.Text;
-                LocalInput.ReadKeyboardInput(ref heh);
+                entry = ipEntry.Text;
+                LocalInput.ReadKeyboardInput(ref entry);
                 if (LocalInput.KeyboardKeyJustPressed(Keys.Enter))
                 {
                     // Text that does not pass isValidIP is replaced with the loopback address, and
                     // PlayState treats that address as a local game.
-                    if (isValidIP(heh))
-                        ClientVariables.ConnectIP = heh;
+                    if (isValidIP(entry))
+                        ClientVariables.ConnectIP = entry;
                     else
                     {
                         ClientVariables.ConnectIP = "127.0.0.1";
-                        heh = "127.0.0.1";
+                        entry = "127.0.0.1";
                     }
                     isTypingIP = false;
 
                     InputManager.Active = true;
                 }
-                ipEntry.Text = heh;
+                ipEntry.Text = entry;
             }
 
             base.Update(gameTime);
@@ -371,14 +371,14 @@ namespace ZeroGame
             try
             {
                 // Parse throws FormatException on bad text, which is mapped to false below.
-                IPAddress thing = IPAddress.Parse(input);
-                int i = 0;
+                IPAddress.Parse(input);
+                int dots = 0;
                 foreach (char c in input)
                 {
                     if (c == '.')
-                        i++;
+                        dots++;
                 }
-                if (i == 3)
+                if (dots == 3)
                     return true;
                 else
                     return false;

@@ -71,8 +71,8 @@ namespace ZeroGame
             int diffAmount = this.MaxMagazineCapacity - this.CurrentMagazineCapacity;
             // Shells loaded = min(room in magazine, reserve). With 3 in the magazine and 24 in
             // reserve: 5 shells, 5 * 500 + 750 = 3250 ms.
-            int reloadStuff = (int)Microsoft.Xna.Framework.MathHelper.Clamp(this.CurrentAmmoCapacity, 0, diffAmount);
-            ReloadRate = shellLength * (reloadStuff) + cockLength;
+            int shellsToLoad = (int)Microsoft.Xna.Framework.MathHelper.Clamp(this.CurrentAmmoCapacity, 0, diffAmount);
+            ReloadRate = shellLength * (shellsToLoad) + cockLength;
             base.Reload();
 
             // The sound sequence runs on its own thread because it sleeps between shells.

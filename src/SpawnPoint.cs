@@ -22,13 +22,10 @@ namespace ZeroGame
         /// </summary>
         public Vector3 Direction;
 
-        /// <summary>
-        /// The second argument, named up, is stored as Direction, the facing after spawning.
-        /// </summary>
-        public SpawnPoint(Vector3 location, Vector3 up)
+        public SpawnPoint(Vector3 location, Vector3 direction)
         {
             Location = location;
-            Direction = up;
+            Direction = direction;
         }
     }
 }

@@ -267,16 +267,16 @@ namespace ZeroGame
         public virtual Human Fire()
         {
             
-            FirstPersonCamera owner_camera = (FirstPersonCamera)owner.FirstPersonCamera;
+            FirstPersonCamera ownerCamera = (FirstPersonCamera)owner.FirstPersonCamera;
             // Both axes are built by cross products so that each is perpendicular to Forward;
             // adding 0.001 to Up keeps the first product from being zero when Forward lines up
             // with Up.
-            Vector3 camUp = Vector3.Normalize(Vector3.Cross(owner_camera.Forward, owner_camera.Up + new Vector3(.001f)));
-            Vector3 camRight = Vector3.Normalize(Vector3.Cross(owner_camera.Forward, camUp));
-            // The shot starts 0.275 ahead of the camera and 0.025 along the second axis, and 0.05
-            // along the first axis unless the local player is scoped.
-            Vector3 bulletOrigin = owner.FirstPersonCamera.Position + (PlayerManager.LocalPlayer.Scoped ? Vector3.Zero : camUp * 0.05f) + camRight * .025f + owner_camera.Forward * .275f;
-            Ray ray = new Ray(bulletOrigin, AdjustedShot(camUp, camRight));
+            Vector3 camRight = Vector3.Normalize(Vector3.Cross(ownerCamera.Forward, ownerCamera.Up + new Vector3(.001f)));
+            Vector3 camDown = Vector3.Normalize(Vector3.Cross(ownerCamera.Forward, camRight));
+            // The shot starts 0.275 ahead of the camera and 0.025 below it, and 0.05 to the right
+            // unless the local player is scoped.
+            Vector3 bulletOrigin = owner.FirstPersonCamera.Position + (PlayerManager.LocalPlayer.Scoped ? Vector3.Zero : camRight * 0.05f) + camDown * .025f + ownerCamera.Forward * .275f;
+            Ray ray = new Ray(bulletOrigin, AdjustedShot(camRight, camDown));
 
             // The tracer's velocity is the ray direction times the system's ProjectileSpeed, and
             // the same origin and velocity are sent so that other players draw a matching tracer.
@@ -332,19 +332,18 @@ namespace ZeroGame
         /// Returns Forward pushed sideways by a random offset inside a disc whose radius is
         /// currentSpread / spreadAdjuster. The offset is not normalized afterwards.
         /// </summary>
-        public Vector3 AdjustedShot(Vector3 camRight, Vector3 camUp)
+        public Vector3 AdjustedShot(Vector3 camRight, Vector3 camDown)
         {
-            FirstPersonCamera owner_camera = (FirstPersonCamera)owner.FirstPersonCamera;
-            Vector3 rayOrigin = owner_camera.Position;
+            FirstPersonCamera ownerCamera = (FirstPersonCamera)owner.FirstPersonCamera;
             // With currentSpread 0.5, spreadAdjuster 10 and a random draw of 0.5, the offset
             // length is 0.025, at an angle drawn evenly from 0 to 2π.
             double maxMagnitude = currentSpread * rand.NextDouble() / spreadAdjuster;
             double randAngle = 2 * Math.PI * rand.NextDouble();
-            double z_comp = maxMagnitude * Math.Cos(randAngle);
-            double x_comp = maxMagnitude * Math.Sin(randAngle);
+            double rightOffset = maxMagnitude * Math.Cos(randAngle);
+            double downOffset = maxMagnitude * Math.Sin(randAngle);
             // A translation matrix applied by Vector3.Transform simply adds the offset to Forward,
             // so the result is Forward plus the two weighted axis vectors.
-            return Vector3.Transform(owner_camera.Forward, Matrix.CreateTranslation((float)x_comp * camUp + (float)z_comp * camRight));
+            return Vector3.Transform(ownerCamera.Forward, Matrix.CreateTranslation((float)downOffset * camDown + (float)rightOffset * camRight));
             
         }
         #endregion
