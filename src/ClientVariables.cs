@@ -31,9 +31,7 @@ namespace ZeroGame {
       }
       // Expects the game to have registered a GraphicsDeviceManager as its graphics device
       // service, since the cast needs that concrete type.
-      IGraphicsDeviceService service = (IGraphicsDeviceService)game.Services.
-          GetService(typeof(IGraphicsDeviceService));
-      this.graphics = (GraphicsDeviceManager)service;
+      this.graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceService));
       // Must follow the singleton assignment, because loading sets ConnectIP through the static
       // property, which reads singleton.
       LoadClientVariables();

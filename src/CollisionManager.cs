@@ -109,8 +109,6 @@ namespace ZeroGame
             if (collisionCells == null) { return; }
             if (!PlayState.Loaded) { return; }
 
-            float elapsedTime = (float)gameTime.ElapsedGameTime.Ticks / 10000000f;
-
             Vector3 playerCell;
             foreach (Human p in allPlayers)
             {
@@ -162,13 +160,10 @@ namespace ZeroGame
         /// </summary>
         public static void Reset()
         {
-            List<IStandable> temp;
-            List<IStandable>[,,] nCollisionCells = collisionCells;
-            for (int i = nCollisionCells.GetLowerBound(0); i <= nCollisionCells.GetUpperBound(0); i++)
-                for (int j = nCollisionCells.GetLowerBound(1); j <= nCollisionCells.GetUpperBound(1); j++)
-                    for (int k = nCollisionCells.GetLowerBound(2); k <= nCollisionCells.GetUpperBound(2); k++) {
-                        temp = nCollisionCells[i, j, k];
-                        if (temp != null) { temp.Clear(); }
+            for (int i = collisionCells.GetLowerBound(0); i <= collisionCells.GetUpperBound(0); i++)
+                for (int j = collisionCells.GetLowerBound(1); j <= collisionCells.GetUpperBound(1); j++)
+                    for (int k = collisionCells.GetLowerBound(2); k <= collisionCells.GetUpperBound(2); k++) {
+                        if (collisionCells[i, j, k] != null) { collisionCells[i, j, k].Clear(); }
                     }
             standables.Clear();
         }
@@ -206,8 +201,7 @@ namespace ZeroGame
                                     if (collisionCells[i, j, k] == null) {
                                         collisionCells[i, j, k] = new List<IStandable>(30);
                                     }
-                                    List<IStandable> temp = collisionCells[i, j, k];
-                                    temp.Add(s);
+                                    collisionCells[i, j, k].Add(s);
                                 }
                             }
                         }

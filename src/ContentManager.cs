@@ -106,14 +106,13 @@ namespace ZeroGame
             // folder.
             path = "Content/" + path;
 
-            T returnValue = (T)(default(T));
+            T returnValue = default(T);
 
             if (File.Exists(path))
             {
-                System.Xml.Serialization.XmlSerializer xmlSerializer =
-                    new System.Xml.Serialization.XmlSerializer(typeof(T));
+                XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
-                using (var stream = (FileStream)TitleContainer.OpenStream(path))
+                using (var stream = TitleContainer.OpenStream(path))
                     returnValue = (T)xmlSerializer.Deserialize(stream);
             }
 
@@ -126,8 +125,7 @@ namespace ZeroGame
         /// </summary>
         public static void SaveSerializable<T>(T data, string path)
         {
-            System.Xml.Serialization.XmlSerializer xmlSerializer =
-                new System.Xml.Serialization.XmlSerializer(typeof(T));
+            XmlSerializer xmlSerializer = new XmlSerializer(typeof(T));
 
             using (var stream = File.Create(path))
                 xmlSerializer.Serialize(stream, data);
@@ -142,7 +140,7 @@ namespace ZeroGame
             else
             {
                 SpriteFont font = singleton.Game.Content.Load<SpriteFont>(
-                    System.IO.Path.Combine(singleton.fontDir, path));
+                    Path.Combine(singleton.fontDir, path));
 
                 singleton.fonts.Add(path, font);
                 return font;
@@ -161,7 +159,7 @@ namespace ZeroGame
             else
             {
                 Model model = singleton.Game.Content.Load<Model>(
-                    System.IO.Path.Combine(singleton.modelDir, path));
+                    Path.Combine(singleton.modelDir, path));
 
                 singleton.models.Add(path, model);
                 if(!singleton.boundingBoxes.ContainsKey(path))
@@ -215,7 +213,7 @@ namespace ZeroGame
             else
             {
                 Song song = singleton.Game.Content.Load<Song>(
-                    System.IO.Path.Combine(singleton.soundDir, path));
+                    Path.Combine(singleton.soundDir, path));
 
                 singleton.songs.Add(path, song);
                 return song;
@@ -253,7 +251,7 @@ namespace ZeroGame
             else
             {
                 Texture2D texture = singleton.Game.Content.Load<Texture2D>(
-                    System.IO.Path.Combine(singleton.texDir, path));
+                    Path.Combine(singleton.texDir, path));
 
                 singleton.textures.Add(path, texture);
                 return texture;

@@ -78,8 +78,8 @@ namespace ZeroGame
 
             // Scale relative to the default back buffer size; at 1600x960 against a default of
             // 800x480 both factors are 2.
-            xScale = (float)graphics.PreferredBackBufferWidth / (float)GraphicsDeviceManager.DefaultBackBufferWidth;
-            yScale = (float)graphics.PreferredBackBufferHeight / (float)GraphicsDeviceManager.DefaultBackBufferHeight;
+            xScale = (float)graphics.PreferredBackBufferWidth / GraphicsDeviceManager.DefaultBackBufferWidth;
+            yScale = (float)graphics.PreferredBackBufferHeight / GraphicsDeviceManager.DefaultBackBufferHeight;
 
             Vector2 scaleV = new Vector2(xScale, yScale);
 
@@ -109,8 +109,8 @@ namespace ZeroGame
             }
 
             // Recomputed each frame so a change in resolution is picked up without reloading.
-            xScale = (float)graphics.PreferredBackBufferWidth / (float)GraphicsDeviceManager.DefaultBackBufferWidth;
-            yScale = (float)graphics.PreferredBackBufferHeight / (float)GraphicsDeviceManager.DefaultBackBufferHeight;
+            xScale = (float)graphics.PreferredBackBufferWidth / GraphicsDeviceManager.DefaultBackBufferWidth;
+            yScale = (float)graphics.PreferredBackBufferHeight / GraphicsDeviceManager.DefaultBackBufferHeight;
 
             Vector2 scaleV = new Vector2(xScale, yScale);
 

@@ -55,17 +55,17 @@ namespace ZeroGame
 			game.Components.Add(this);
 
 		}
-	public override void Update(GameTime gameTime)
-	{
-			if(LocalInput.KeyboardKeyJustPressed(Keys.OemTilde))
+		public override void Update(GameTime gameTime)
 		{
-				if(consoleUp)
+			if(LocalInput.KeyboardKeyJustPressed(Keys.OemTilde))
 			{
+				if(consoleUp)
+				{
 					GameStateManager.RemoveGameState(consoleState);
 					consoleUp = false;
 				}
 				else
-			{
+				{
 					GameStateManager.AddGameState(consoleState);
 					consoleUp = true;
 				}
@@ -73,9 +73,9 @@ namespace ZeroGame
 
 			// Escape only closes the console and never opens it.
 			if(LocalInput.KeyboardKeyJustPressed(Keys.Escape))
-		{
-				if(consoleUp)
 			{
+				if(consoleUp)
+				{
 					GameStateManager.RemoveGameState(consoleState);
 					consoleUp = false;
 				}
@@ -84,23 +84,23 @@ namespace ZeroGame
 			base.Update(gameTime);
 		}
 
-	public static void ParseCommand(string command)
-	{
+		public static void ParseCommand(string command)
+		{
 			// Only the first word is classified; with no space the whole string is the command.
 			int idx = command.IndexOf(' ');
 			if(idx < 0)
-		{
+			{
 				idx = command.Length;
 			}
 
 			string c = command.Substring(0, idx);
 			System.Diagnostics.Debug.WriteLine(c);
 			switch(GetCommandType(c))
-		{
-				case (int)Types.COMMAND:
+			{
+				case Types.COMMAND:
 					PrintText("Command");
 					break;
-				case (int)Types.CVAR:
+				case Types.CVAR:
 					PrintText("CVAR");
 					break;
 				default:
@@ -118,7 +118,7 @@ namespace ZeroGame
 			}
 		}
 
-		static int GetCommandType(string command)
+		static Types GetCommandType(string command)
 		{
 			// Matching ignores case, so cvar names must be stored upper-case to be found.
 			command = command.ToUpper();
@@ -128,16 +128,16 @@ namespace ZeroGame
 			command == "RUN" ||
 			command == "RUNFILE")
 			{
-			return (int) Types.COMMAND;
+				return Types.COMMAND;
 			}
 			else if (cvars.Contains(command))
-		{
-			return (int) Types.CVAR;
+			{
+				return Types.CVAR;
+			}
+			else
+			{
+				return Types.UNKNOWN;
+			}
 		}
-		else
-	{
-		return (int) Types.UNKNOWN;
-	}
-}
 	}
 }

@@ -16,7 +16,7 @@ namespace ZeroGame
         public GameStateManager(Game game)
             : base(game)
         {
-            if((singleton != null))
+            if(singleton != null)
             {
                 throw new SingletonException(GetType());
             }

@@ -57,7 +57,6 @@ namespace ZeroGame
             // The offset is in unscaled texture pixels, so it is multiplied by the sprite scale to
             // keep the cut slice lined up with the bottom of the scaled empty gauge.
             full.Position = new Vector2(empty.Position.X, empty.Position.Y + offset * scale);
-            output.Position = empty.Position;
             output.Position = new Vector2(empty.Position.X + ((empty.Width) / 3), (empty.Position.Y + (empty.Height / 3)) + 2);
 
 

@@ -728,11 +728,11 @@ namespace ZeroGame
                 {
                     if (boundingSphere.Intersects(mesh2.BoundingSphere.Transform(human.World)))
                     {
-                        return (true);
+                        return true;
                     }
                 }
             }
-            return (false);
+            return false;
         }
 
         /// <summary>
@@ -750,7 +750,7 @@ namespace ZeroGame
                 // Keeps the smallest hit distance among all mesh spheres, so the result is the
                 // nearest hit along the ray, or null if the ray misses every sphere.
                 if ((!dist.HasValue && hitDist.HasValue) || (hitDist.HasValue && dist.HasValue && hitDist.Value < dist.Value))
-                    dist = r.Intersects(boundingSphere);
+                    dist = hitDist;
             }
             return dist;
         }

@@ -29,8 +29,7 @@ namespace ZeroGame {
     public static List<Cube> GetBoxes(Game game, Level level) {
       List<Cube> ls = new List<Cube>(level.Boxes.Count);
       foreach (Vector3 v in level.Boxes) {
-        Cube cube = new Cube(game, ContentManager.Model(level.BoxAssetName), v);
-        ls.Add(cube);
+        ls.Add(new Cube(game, ContentManager.Model(level.BoxAssetName), v));
       }
       return ls;
     }
@@ -41,8 +40,7 @@ namespace ZeroGame {
     public static List<Wall> GetWalls(Level level) {
       List<Wall> ls = new List<Wall>(level.Walls.Count);
       foreach (LevelWall v in level.Walls) {
-        Wall wall = new Wall(ContentManager.Texture(level.WallAssetName), v.Width, v.Height, v.Origin, v.Normal, v.Up);
-        ls.Add(wall);
+        ls.Add(new Wall(ContentManager.Texture(level.WallAssetName), v.Width, v.Height, v.Origin, v.Normal, v.Up));
       }
       return ls;
     }
@@ -55,8 +53,7 @@ namespace ZeroGame {
       foreach (SpawnPoint v in level.SpawnPoints) {
         // Builds a new SpawnPoint from each stored one's Location and Direction instead of
         // returning the stored objects.
-        SpawnPoint sp = new SpawnPoint(v.Location, v.Direction);
-        ls.Add(sp);
+        ls.Add(new SpawnPoint(v.Location, v.Direction));
       }
       return ls;
     }

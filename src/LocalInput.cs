@@ -287,8 +287,7 @@ namespace ZeroGame {
           if (input.Length > 0)
             input = input.Remove(input.Length - 1);
         } else {
-          char c;
-          c = '\0';
+          char c = '\0';
 
           bool shift = KeyboardKeyPressed(Keys.LeftShift) || KeyboardKeyPressed(Keys.RightShift);
           // Relies on Keys.A to Keys.Z being consecutive; the key's name is the capital letter,

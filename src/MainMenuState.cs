@@ -45,9 +45,7 @@ namespace ZeroGame
 
             // The service is cast straight to GraphicsDeviceManager so the preferred back buffer
             // size can be read.
-            IGraphicsDeviceService service = (IGraphicsDeviceService)game.Services.
-                GetService(typeof(IGraphicsDeviceService));
-            graphics = (GraphicsDeviceManager)service;
+            graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceService));
         }
 
         public override void Initialize()

@@ -58,7 +58,7 @@ namespace ZeroGame
             float aspectRatio = game.GraphicsDevice.Viewport.AspectRatio;
             // 45° field of view with near and far planes at 0.01 and 1000. The aspect ratio is
             // fixed when the camera is created, so later viewport changes do not affect it.
-            projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, game.GraphicsDevice.Viewport.AspectRatio, .01f, 1000f);
+            projection = Matrix.CreatePerspectiveFieldOfView(MathHelper.PiOver4, aspectRatio, .01f, 1000f);
             CalcView();
         }
 

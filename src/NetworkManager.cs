@@ -244,7 +244,7 @@ namespace ZeroGame
                             case ZeroMessageTypes.Hit:
                                 // The Int32 goes straight to HealthChanged, the same event
                                 // Respawned raises with 100.
-                                HealthChanged(this, new IntEventArgs((int)im.ReadInt32()));
+                                HealthChanged(this, new IntEventArgs(im.ReadInt32()));
                                 break;
 
                             case ZeroMessageTypes.Killed:

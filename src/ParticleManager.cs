@@ -77,10 +77,7 @@ namespace ZeroGame
                         ((Cube)projectile.Target).Hue = new Vector3(1f, 0f, 0f);
                     }
 
-                    Vector3 temp = projectile.Velocity;
-                    temp.Normalize();
-
-                    projectile.Position += temp * (projectile.MaxDistance - projectile.CurrentDistance + projectile.Velocity.Length());
+                    projectile.Position += Vector3.Normalize(projectile.Velocity) * (projectile.MaxDistance - projectile.CurrentDistance + projectile.Velocity.Length());
 
                     // The target's hit particles burst where the shot struck.
                     if (projectile.Target != null && projectile.Target.OnHitParticles != ParticleSystems.None)

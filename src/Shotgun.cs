@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Threading;
+using Microsoft.Xna.Framework;
 
 namespace ZeroGame
 {
@@ -25,12 +27,12 @@ namespace ZeroGame
             base.NumberOfBulletsPerShot = 10;
             base.SpreadAdjuster = 5f;
 
-            FPModelScale = new Microsoft.Xna.Framework.Vector3(0.1f, 0.1f, 0.1f);
-            FPModelTranslation = new Microsoft.Xna.Framework.Vector3(0.04f, -0.04f, 0);
+            FPModelScale = new Vector3(0.1f, 0.1f, 0.1f);
+            FPModelTranslation = new Vector3(0.04f, -0.04f, 0);
             FPModelScoped = FPModelTranslation;
 
-            TPModelTranslation = new Microsoft.Xna.Framework.Vector3(-0.045f, 0.18f, 0.15f);
-            TPModelScale = new Microsoft.Xna.Framework.Vector3(0.2f, 0.2f, 0.2f);
+            TPModelTranslation = new Vector3(-0.045f, 0.18f, 0.15f);
+            TPModelScale = new Vector3(0.2f, 0.2f, 0.2f);
         }
 
         public override Human Fire()
@@ -71,12 +73,12 @@ namespace ZeroGame
             int diffAmount = this.MaxMagazineCapacity - this.CurrentMagazineCapacity;
             // Shells loaded = min(room in magazine, reserve). With 3 in the magazine and 24 in
             // reserve: 5 shells, 5 * 500 + 750 = 3250 ms.
-            int shellsToLoad = (int)Microsoft.Xna.Framework.MathHelper.Clamp(this.CurrentAmmoCapacity, 0, diffAmount);
+            int shellsToLoad = (int)MathHelper.Clamp(this.CurrentAmmoCapacity, 0, diffAmount);
             ReloadRate = shellLength * (shellsToLoad) + cockLength;
             base.Reload();
 
             // The sound sequence runs on its own thread because it sleeps between shells.
-            System.Threading.Thread thread = new System.Threading.Thread(this.ShotgunReload);
+            Thread thread = new Thread(this.ShotgunReload);
             thread.Start();
         }
 
@@ -95,7 +97,7 @@ namespace ZeroGame
                 }
                 SoundManager.PlayCue("ShotgunShell", PlayerManager.LocalPlayer.Position);
                 NetworkManager.PlayNetworkSound("ShotgunShell", PlayerManager.LocalPlayer.Position);
-                System.Threading.Thread.Sleep(shellLength);
+                Thread.Sleep(shellLength);
             }
             if (PlayerManager.LocalPlayer == null)
             {

@@ -25,7 +25,7 @@ namespace ZeroGame
         /// <summary>
         /// Creates the tracer particle system.
         /// </summary>
-        public TracerParticleSystem(Microsoft.Xna.Framework.Game game, Microsoft.Xna.Framework.Content.ContentManager content)
+        public TracerParticleSystem(Game game, Microsoft.Xna.Framework.Content.ContentManager content)
             : base(game, content)
         { }
 

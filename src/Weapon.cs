@@ -30,12 +30,12 @@ namespace ZeroGame
     /// </summary>
     public class Weapon : IRenderable
     {
-                 /// <summary>
-                 /// Fire and AdjustedShot aim through this Human's FirstPersonCamera, and Render
-                 /// places the model with its World and Orientation, so it must be set before any
-                 /// of these run.
-                 /// </summary>
-                 private Human owner;
+        /// <summary>
+        /// Fire and AdjustedShot aim through this Human's FirstPersonCamera, and Render
+        /// places the model with its World and Orientation, so it must be set before any
+        /// of these run.
+        /// </summary>
+        private Human owner;
         private string weaponName;
         private Model gunModel;
         /// <summary>
@@ -68,10 +68,10 @@ namespace ZeroGame
         
         private int numBulletsPerShot;
         
-                 /// <summary>
-                 /// Every AdjustedShot call draws its magnitude and angle from this one generator.
-                 /// </summary>
-                 Random rand = new Random();
+        /// <summary>
+        /// Every AdjustedShot call draws its magnitude and angle from this one generator.
+        /// </summary>
+        Random rand = new Random();
         /// <summary>
         /// This is set from outside; GoodToShoot compares it with lastShot plus fireRate, so all
         /// three must be in the same units.
@@ -256,7 +256,7 @@ namespace ZeroGame
             set { tpModelRotation = value; }
         }
         #endregion
-                 
+
         #region Firing Weapon Methods
 
         /// <summary>
@@ -286,12 +286,7 @@ namespace ZeroGame
             
             // The hit test uses the ray after it has been spread, so a tracer and its hit share
             // the same path.
-            Human hit = firingPattern.Fire(ray.Position, ray.Direction);
-            if (hit != null)
-            {
-                return hit;
-            }
-            return null;
+            return firingPattern.Fire(ray.Position, ray.Direction);
         }
 
         /// <summary>

@@ -43,7 +43,7 @@ namespace ZeroGame
         /// </summary>
         private FPWeapon weapon;
 
-        public WeaponHUD(Microsoft.Xna.Framework.Game game)
+        public WeaponHUD(Game game)
             : base(game)
         {
         }
@@ -146,7 +146,7 @@ namespace ZeroGame
         {
             // The scope scale follows the viewport height over 512. A 720-pixel-high viewport
             // gives a scale of 1.40625.
-            sniperScoped.Scale = Vector2.One * (float)GraphicsDevice.Viewport.Height / 512f;
+            sniperScoped.Scale = Vector2.One * GraphicsDevice.Viewport.Height / 512f;
 
             // Each band covers half the horizontal space the scope leaves free, plus one extra
             // unit, and the full screen height. With a 1280-wide viewport and a 720-wide scope,

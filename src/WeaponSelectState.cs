@@ -74,10 +74,9 @@ namespace ZeroGame
 
             PlayerManager.LocalPlayer.FirstPersonCamera.Deinitialize();
 
-            IGraphicsDeviceService dms = (IGraphicsDeviceService)game.Services.GetService(typeof(IGraphicsDeviceService));
             // The cast throws InvalidCastException if the registered graphics service is not a
             // GraphicsDeviceManager. Update reads its preferred back-buffer size every frame.
-            graphics = (GraphicsDeviceManager)dms;
+            graphics = (GraphicsDeviceManager)game.Services.GetService(typeof(IGraphicsDeviceService));
 
             this.primary = primary;
             this.secondary = secondary;
