@@ -114,8 +114,8 @@ namespace ZeroGame {
     /// Sets the default variables.
     /// </summary>
     private void Default() {
-      resolutionX = 800;
-      resolutionY = 480;
+      resolutionX = GraphicsDeviceManager.DefaultBackBufferWidth;
+      resolutionY = GraphicsDeviceManager.DefaultBackBufferHeight;
       AA = true;
       fullscreen = false;
       ConnectIP = "127.0.0.1";

@@ -403,8 +403,8 @@ namespace ZeroGame
             partitions = Partition(standables, numThreads);
             
             collisionCells = new List<IStandable>[(int)(Math.Ceiling(maxx)), (int)(Math.Ceiling(maxy)), (int)(Math.Ceiling(maxz))];
-            // The factor 5 matches numThreads, since each thread ticks the bar once per cell.
-            GameStateManager.CurrentLoadingState.TotalItems = 5 * (collisionCells.GetLength(0) * collisionCells.GetLength(1) * collisionCells.GetLength(2));
+            // Each thread ticks the bar once per cell.
+            GameStateManager.CurrentLoadingState.TotalItems = numThreads * (collisionCells.GetLength(0) * collisionCells.GetLength(1) * collisionCells.GetLength(2));
 
             for (int i = 0; i < numThreads; i++) {
                 resetEvents[i] = new ManualResetEvent(false);

@@ -77,14 +77,14 @@ namespace ZeroGame
             // Acos returns NaN if floating-point error pushes the dot product of the unit vectors
             // above 1.
             double angle = Math.Acos(Vector3.Dot(targetUp, Up));
-            // Past about 4° (0.0698 rad) it rotates by at most InterpolationSpeed each update
-            // (5.625° by default). Below that it snaps to the target. At 180° the cross product is
-            // zero, so it turns about Forward instead.
+            // Past 4° it rotates by at most InterpolationSpeed each update (5.625° by default).
+            // Below that it snaps to the target. At 180° the cross product is zero, so it turns
+            // about Forward instead.
             Vector3 axis = Vector3.Cross(Up, targetUp);
             if (axis == Vector3.Zero)
                 axis = Forward;
-            if (angle > 0.06981317202250163) // ~4 degrees
-                Up = Vector3.Transform(Up, Matrix.CreateFromAxisAngle(Vector3.Normalize(axis), MathHelper.Clamp((float)Math.Acos(Vector3.Dot(targetUp, Up)), 0, InterpolationSpeed)));
+            if (angle > MathHelper.Pi / 45.0) // 4 degrees
+                Up = Vector3.Transform(Up, Matrix.CreateFromAxisAngle(Vector3.Normalize(axis), MathHelper.Clamp((float)angle, 0, InterpolationSpeed)));
             else
                 Up = targetUp;
             
