@@ -309,7 +309,7 @@ namespace ZeroGame
 
         #region Update
         /// <summary>
-        /// Updates the specified game time.
+        /// Moves the player by its velocity and keeps it on the surface below.
         /// </summary>
         /// <param name="gameTime">Game time.</param>
         public override void Update(GameTime gameTime)
@@ -401,7 +401,7 @@ namespace ZeroGame
         #region Event Listeners
         #region Collisions
         /// <summary>
-		/// Collisios the manager_ standable collision event.
+		/// Handles the collision manager's standable collision event.
 		/// </summary>
 		/// <param name="sender">Sender.</param>
 		/// <param name="e">E.</param>
@@ -509,7 +509,7 @@ namespace ZeroGame
 
         #region Input
         /// <summary>
-        /// Inputs the manager_ move event.
+        /// Handles the input manager's move event.
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
@@ -536,7 +536,7 @@ namespace ZeroGame
         }
 
 		/// <summary>
-		/// Inputs the manager_ strafe event.
+		/// Handles the input manager's strafe event.
 		/// </summary>
 		/// <param name="sender">Sender.</param>
 		/// <param name="e">E.</param>
@@ -552,7 +552,7 @@ namespace ZeroGame
 		}
 
 		/// <summary>
-		/// Inputs the manager_ jump event.
+		/// Handles the input manager's jump event.
 		/// </summary>
 		/// <param name="sender">Sender.</param>
 		/// <param name="e">E.</param>
@@ -592,7 +592,7 @@ namespace ZeroGame
         }
 
         /// <summary>
-        /// Inputs the manager_ reload event.
+        /// Handles the input manager's reload event.
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
@@ -605,7 +605,7 @@ namespace ZeroGame
         }
 
         /// <summary>
-        /// Inputs the manager_ weapon change event to switch weapons
+        /// Handles the input manager's weapon change event to switch weapons.
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
@@ -644,7 +644,7 @@ namespace ZeroGame
         }
 
         /// <summary>
-        /// Inputs the manager_ scope event for weapon scoping
+        /// Handles the input manager's scope event for weapon scoping.
         /// </summary>
         /// <param name="sender">Sender.</param>
         /// <param name="e">E.</param>
@@ -736,7 +736,7 @@ namespace ZeroGame
         }
 
         /// <summary>
-        /// Determines whether this instance with the specified r intersects .
+        /// Finds where the ray first meets one of this player's bounding spheres.
         /// </summary>
         /// <returns>float? to determine where intersects between human and projectile.</returns>
         /// <param name="r">Ray.</param>
@@ -756,7 +756,7 @@ namespace ZeroGame
         }
 
 		/// <summary>
-		/// Renders the player bouding sphere.
+		/// Queues the player's bounding spheres and box for the debug shape renderer.
 		/// </summary>
 		public void RenderBoundingSphere()
 		{
