@@ -77,10 +77,7 @@ namespace ZeroGame
         {
             // A second Initialize is ignored, so event handlers are not subscribed twice;
             // Deinitialize resets the flag.
-            if (initialized)
-            {
-            }
-            else
+            if (!initialized)
             {
                 LocalInput.ShowMouse = false;
 

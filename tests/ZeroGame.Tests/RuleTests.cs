@@ -5,7 +5,7 @@ using static ZeroGame.Tests.GameHost;
 
 namespace ZeroGame.Tests
 {
-    /// <summary>The rules the play jobs rest on, checked in the loaded level.</summary>
+    /// <summary>The rules that play rests on, checked in the loaded level.</summary>
     public partial class GameTests
     {
         [Fact]
