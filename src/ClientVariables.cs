@@ -41,13 +41,13 @@ namespace ZeroGame {
     private void LoadClientVariables() {
       if (File.Exists("Client.txt")) {
         try {
-          string[] temp = File.ReadAllLines("Client.txt");
-          resolutionX = Convert.ToInt32(temp[0]);
-          resolutionY = Convert.ToInt32(temp[1]);
-          AA = Convert.ToBoolean(temp[2]);
-          fullscreen = Convert.ToBoolean(temp[3]);
-          ConnectIP = temp[4];
-          NetworkManager.ClientName = temp[5];
+          string[] lines = File.ReadAllLines("Client.txt");
+          resolutionX = Convert.ToInt32(lines[0]);
+          resolutionY = Convert.ToInt32(lines[1]);
+          AA = Convert.ToBoolean(lines[2]);
+          fullscreen = Convert.ToBoolean(lines[3]);
+          ConnectIP = lines[4];
+          NetworkManager.ClientName = lines[5];
         } catch (FormatException) {
           Default();
         } catch (IndexOutOfRangeException) {

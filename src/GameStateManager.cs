@@ -11,7 +11,7 @@ namespace ZeroGame
     {
         private static GameStateManager singleton = null;
         private List<GameState> gameStates;
-        private static volatile LoadingState currentLS;
+        private static volatile LoadingState currentLoadingState;
         
         public GameStateManager(Game game)
             : base(game)
@@ -87,11 +87,11 @@ namespace ZeroGame
         {
             get
             {
-                return currentLS;
+                return currentLoadingState;
             }
             set
             {
-                currentLS = value;
+                currentLoadingState = value;
             }
         }
 

@@ -273,16 +273,16 @@ namespace ZeroGame {
       List<Keys> newKeys = new List<Keys>();
       List<Keys> lastFrame = new List<Keys>(singleton.keyboardStateLastFrame.GetPressedKeys());
 
-      foreach (Keys j in singleton.keyboardStateThisFrame.GetPressedKeys()) {
+      foreach (Keys key in singleton.keyboardStateThisFrame.GetPressedKeys()) {
         // New keys are handled in the order GetPressedKeys returns them, which need not be the
         // order in which they were typed within one frame.
-        if (!lastFrame.Contains(j)) {
-          newKeys.Add(j);
+        if (!lastFrame.Contains(key)) {
+          newKeys.Add(key);
         }
       }
 
-      foreach (Keys i in newKeys) {
-        if (i == Keys.Back) {
+      foreach (Keys key in newKeys) {
+        if (key == Keys.Back) {
           // Backspace on empty input does nothing.
           if (input.Length > 0)
             input = input.Remove(input.Length - 1);
@@ -292,60 +292,60 @@ namespace ZeroGame {
           bool shift = KeyboardKeyPressed(Keys.LeftShift) || KeyboardKeyPressed(Keys.RightShift);
           // Relies on Keys.A to Keys.Z being consecutive; the key's name is the capital letter,
           // which is lowercased when Shift is up.
-          if ((int)i >= (int)Keys.A && (int)i <= (int)Keys.Z) {
+          if ((int)key >= (int)Keys.A && (int)key <= (int)Keys.Z) {
             // Letters
             if (shift)
-              c = i.ToString()[0];
+              c = key.ToString()[0];
             else
-              c = i.ToString().ToLower()[0];
-          } else if ((int)i >= (int)Keys.D0 && (int)i <= (int)Keys.D9) {
+              c = key.ToString().ToLower()[0];
+          } else if ((int)key >= (int)Keys.D0 && (int)key <= (int)Keys.D9) {
             // Numbers
             if (shift) {
               // Shifted digits give the symbols above them, with D0 reaching the final else as
               // ')'; unshifted, D7 minus D0 is 7, whose text gives '7'.
-              if (i == Keys.D1)
+              if (key == Keys.D1)
                 c = '!';
-              else if (i == Keys.D2)
+              else if (key == Keys.D2)
                 c = '@';
-              else if (i == Keys.D3)
+              else if (key == Keys.D3)
                 c = '#';
-              else if (i == Keys.D4)
+              else if (key == Keys.D4)
                 c = '$';
-              else if (i == Keys.D5)
+              else if (key == Keys.D5)
                 c = '%';
-              else if (i == Keys.D6)
+              else if (key == Keys.D6)
                 c = '^';
-              else if (i == Keys.D7)
+              else if (key == Keys.D7)
                 c = '&';
-              else if (i == Keys.D8)
+              else if (key == Keys.D8)
                 c = '*';
-              else if (i == Keys.D9)
+              else if (key == Keys.D9)
                 c = '(';
               else
                 c = ')';
             } else
-              c = (((int)i) - (int)Keys.D0).ToString()[0];
-          } else if (i == Keys.OemMinus) { // Oem keys.
+              c = (((int)key) - (int)Keys.D0).ToString()[0];
+          } else if (key == Keys.OemMinus) { // Oem keys.
             c = shift ? '_' : '-';
-          } else if (i == Keys.OemPipe) {
+          } else if (key == Keys.OemPipe) {
             c = shift ? '|' : '\\';
-          } else if (i == Keys.OemOpenBrackets) {
+          } else if (key == Keys.OemOpenBrackets) {
             c = shift ? '{' : '[';
-          } else if (i == Keys.OemCloseBrackets) {
+          } else if (key == Keys.OemCloseBrackets) {
             c = shift ? '}' : ']';
-          } else if (i == Keys.OemSemicolon) {
+          } else if (key == Keys.OemSemicolon) {
             c = shift ? ':' : ';';
-          } else if (i == Keys.OemQuotes) {
+          } else if (key == Keys.OemQuotes) {
             c = shift ? '"' : '\'';
-          } else if (i == Keys.OemComma) {
+          } else if (key == Keys.OemComma) {
             c = shift ? '<' : ',';
-          } else if (i == Keys.OemPeriod) {
+          } else if (key == Keys.OemPeriod) {
             c = shift ? '>' : '.';
-          } else if (i == Keys.OemQuestion) {
+          } else if (key == Keys.OemQuestion) {
             c = shift ? '?' : '/';
-          } else if (i == Keys.OemPlus) {
+          } else if (key == Keys.OemPlus) {
             c = shift ? '+' : '=';
-          } else if (i == Keys.Space) {
+          } else if (key == Keys.Space) {
             c = ' ';
           }
 

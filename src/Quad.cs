@@ -105,11 +105,11 @@ namespace ZeroGame {
       indexes[4] = 1;
       indexes[5] = 3;
       color = Vector3.One; 
-      List<Vector3> pnts = new List<Vector3>();
+      List<Vector3> points = new List<Vector3>();
       foreach (VertexPositionNormalTexture v in vertices) {
-        pnts.Add(v.Position);
+        points.Add(v.Position);
       }
-      boundingBox = BoundingBox.CreateFromPoints(pnts);
+      boundingBox = BoundingBox.CreateFromPoints(points);
     }
 
     public Quad(Texture2D texture, float width, float height)
@@ -118,13 +118,13 @@ namespace ZeroGame {
     }
 
     private void CalcVerticies() {
-      Vector3 lr = Vector3.Cross(normal, up); // direction pointing "right" from the normal
-      // v is the middle of the top edge. With origin zero, width 10, height 4, normal Backward and
-      // up Up, lr is (-1,0,0), so corners 1 and 3 are (-5,2,0) and (5,2,0), and corners 0 and 2
-      // drop by the height to (-5,-2,0) and (5,-2,0).
-      Vector3 v = (up * height / 2) + origin;
-      vertices[1].Position = v + lr * width / 2;
-      vertices[3].Position = v - lr * width / 2;
+      Vector3 right = Vector3.Cross(normal, up); // direction pointing "right" from the normal
+      // With origin zero, width 10, height 4, normal Backward and up Up, right is (-1,0,0), so
+      // corners 1 and 3 are (-5,2,0) and (5,2,0), and corners 0 and 2 drop by the height to
+      // (-5,-2,0) and (5,-2,0).
+      Vector3 topCenter = (up * height / 2) + origin;
+      vertices[1].Position = topCenter + right * width / 2;
+      vertices[3].Position = topCenter - right * width / 2;
       vertices[0].Position = vertices[1].Position - Up * height;
       vertices[2].Position = vertices[3].Position - Up * height;
       vertices[0].Normal = normal;
@@ -134,12 +134,12 @@ namespace ZeroGame {
       // Tile counts truncate: width 12 casts to 12 and divides to 2, and any height under 5 gives
       // 0. U runs along the height and V along the width, each reaching its tile count at the far
       // edge.
-      int lrc = (int)width / TEXTURESIZE;//  //Width of texture coordinates
-      int topc = (int)height / TEXTURESIZE;// //Height of texture coordinates
+      int widthTiles = (int)width / TEXTURESIZE;
+      int heightTiles = (int)height / TEXTURESIZE;
       vertices[0].TextureCoordinate = new Vector2(0, 0);
-      vertices[1].TextureCoordinate = new Vector2(topc, 0);
-      vertices[2].TextureCoordinate = new Vector2(0, lrc);
-      vertices[3].TextureCoordinate = new Vector2(topc, lrc);
+      vertices[1].TextureCoordinate = new Vector2(heightTiles, 0);
+      vertices[2].TextureCoordinate = new Vector2(0, widthTiles);
+      vertices[3].TextureCoordinate = new Vector2(heightTiles, widthTiles);
     }
 
     /// <summary>
@@ -159,15 +159,15 @@ namespace ZeroGame {
             effect.DiffuseColor = color;
             // Wrap addressing is what lets texture coordinates above 1 repeat the texture across
             // the quad.
-            SamplerState sms = new SamplerState();
-            sms.AddressU = TextureAddressMode.Wrap;
-            sms.AddressV = TextureAddressMode.Wrap;
-            sms.AddressW = TextureAddressMode.Wrap;
-            sms.Filter = TextureFilter.Point;
-            sms.MaxAnisotropy = 16;
-            sms.MaxMipLevel=8;
-            sms.MipMapLevelOfDetailBias = 8;
-            effect.GraphicsDevice.SamplerStates[0] = sms;
+            SamplerState samplerState = new SamplerState();
+            samplerState.AddressU = TextureAddressMode.Wrap;
+            samplerState.AddressV = TextureAddressMode.Wrap;
+            samplerState.AddressW = TextureAddressMode.Wrap;
+            samplerState.Filter = TextureFilter.Point;
+            samplerState.MaxAnisotropy = 16;
+            samplerState.MaxMipLevel=8;
+            samplerState.MipMapLevelOfDetailBias = 8;
+            effect.GraphicsDevice.SamplerStates[0] = samplerState;
             effect.GraphicsDevice.DrawUserIndexedPrimitives(PrimitiveType.TriangleList, vertices, 0, 4, indexes, 0, 2);
         }
     }

@@ -85,10 +85,9 @@ namespace ZeroGame
             // Stopped cues are gathered here and removed after the loop, so the list is not
             // changed while it is being indexed.
             List<ZeroSound> toRemove = new List<ZeroSound>();
-            int index;
-            for (index = 0; index < instanceQueue.Count; index++)
+            for (int index = 0; index < instanceQueue.Count; index++)
             {
-                ZeroSound sound = instanceQueue.ElementAt(index);
+                ZeroSound sound = instanceQueue[index];
                 if (sound.Cue.IsStopped)
                 {
                     toRemove.Add(sound);
