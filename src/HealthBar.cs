@@ -83,8 +83,7 @@ namespace ZeroGame
             {
                 output.Text = " 0";
             }
-            // If both operands are integers this divides as integers, so any health below the
-            // maximum gives 0 and the slice is empty until health reaches the maximum.
+            // MaxHealth is a float, so the ratio keeps its fraction: 50 of 100 gives half the height.
             float length = height * (e.Integer / PlayerVariables.MaxHealth);
             // The slice is taken from the bottom of the texture. For example, with height 200 and
             // a ratio of 0.5, the rectangle starts at y 100 and is 100 tall.
