@@ -21,7 +21,7 @@ namespace ZeroGame
         {
             Ray bullet = new Ray(position, direction);
             float standableDistance, playerDistance;
-            IStandable standableHit = CollisionManager.RayCollideStandable(bullet, out standableDistance);
+            CollisionManager.RayCollideStandable(bullet, out standableDistance);
             Human playerHit = CollisionManager.RayCollidePlayer(bullet, out playerDistance);
 
             if(playerDistance < standableDistance)
